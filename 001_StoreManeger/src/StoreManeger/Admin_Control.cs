@@ -154,7 +154,7 @@ namespace StoreManeger
 
             // Both branches do the same thing; right click closes all three admin panels and turns
             // movement back on.
-            if (SystemDetection.Instance.platformType == SystemDetection.PlatformType.Desktop)
+            if (SystemDetection.Instance.platformType == SystemDetection.PlatformType.PC_Device)
             {
                 if (Input.GetMouseButtonDown(1))
                 {

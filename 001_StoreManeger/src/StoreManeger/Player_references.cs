@@ -98,7 +98,7 @@ namespace StoreManeger
             systemDetection.InputDevice.GetComponentInChildren<Camera>().nearClipPlane = 0.3f;
             mainCamera = systemDetection.InputDevice.GetComponentInChildren<Camera>();
 
-            if (systemDetection.platformType == SystemDetection.PlatformType.Desktop)
+            if (systemDetection.platformType == SystemDetection.PlatformType.PC_Device)
             {
                 Btn_ShowShoppingCart.SetActive(true);
                 Mirror.SetActive(false);

@@ -1,0 +1,62 @@
+// The three scenes the code loads, as blank placeholders built in code, and the `add` command's objects.
+using System;
+using System.Linq;
+using StoreManeger;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static partial class Scenes
+    {
+        public static void Register()
+        {
+            SceneManager.RegisterScene("LoginMenu", LoginMenu);
+            SceneManager.RegisterScene("Supermarket", Supermarket);
+            SceneManager.RegisterScene("ItemsEditor", ItemsEditor);
+        }
+
+        /// <summary>`add SCRIPT`: a new object with that script, its references filled, as a manual check added in the editor.</summary>
+        public static void Add(string script)
+        {
+            Type type = SceneBuilder.Game.GetTypes().FirstOrDefault(t => t.Name == script && typeof(MonoBehaviour).IsAssignableFrom(t));
+            if (type == null) { Console.WriteLine("> no script named " + script); return; }
+            Engine.Build(() => { var b = new SceneBuilder(); b.Fill(b.Obj(script, type).GetComponent(type)); });
+        }
+
+        static void Common(SceneBuilder b)
+        {
+            GameObject cam = b.Obj("Main Camera", typeof(Camera));
+            cam.tag = "MainCamera";
+            if (UnityEngine.Object.FindObjectOfType<EventSystem>() == null) b.Obj("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
+        }
+
+        static void LoginMenu()
+        {
+            var b = new SceneBuilder();
+            Common(b);
+            b.Script<GetPlatformType>();
+            b.Script<StoreData>();
+            b.Script<JSONComparer>();
+            b.Script<GetUsersData>();
+            b.Script<AddUser>();
+            b.Script<TrackProgress>();
+            b.Script<AvatarDownloader>().char_Btn = b.Prefab("char_Btn", p =>
+            {
+                SceneBuilder.Child(p, "Name", typeof(Text));
+                SceneBuilder.Child(p, "Picture", typeof(Image));
+                SceneBuilder.Child(p, "Index", typeof(Text));
+                SceneBuilder.Child(p, "OnDisk", typeof(Image));
+            }, typeof(Button));
+            Login login = b.Script<Login>();
+            b.Script<MainMenuUI>();
+            b.Script<SwitchLoginCanvasMode>();
+            b.Fill();
+            login.inputFields.AddRange(new[] { login.Input_User, login.Input_Password });
+            b.Wire();
+        }
+    }
+}

@@ -1,0 +1,76 @@
+// Stand-in for UnityEngine.Input (legacy input manager): holds what the Player's typed commands set for the frame.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127, KeypadEnter = 271, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+        Mouse0 = 323, Mouse1, Mouse2
+    }
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public int fingerId;
+        public Vector2 position, deltaPosition;
+        public TouchPhase phase;
+        public int tapCount;
+    }
+
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), release = new HashSet<KeyCode>();
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        static readonly List<Touch> touchList = new List<Touch>();
+
+        static Input()
+        {
+            Engine.FrameEnded += () =>
+            {
+                up.Clear();
+                foreach (KeyCode k in release) { held.Remove(k); up.Add(k); }
+                release.Clear();
+                foreach (KeyCode k in down) release.Add(k);
+                down.Clear();
+                for (int i = touchList.Count - 1; i >= 0; i--)
+                {
+                    Touch t = touchList[i];
+                    if (t.phase == TouchPhase.Ended) touchList.RemoveAt(i);
+                    else { t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; touchList[i] = t; }
+                }
+            };
+        }
+
+        /// <summary>Stand-in: the key goes down for one frame (GetKeyDown and GetKey), up the next.</summary>
+        public static void SetKey(KeyCode key) { down.Add(key); held.Add(key); }
+        /// <summary>Stand-in: the mouse button is pressed for one frame at the screen point.</summary>
+        public static void SetMouse(int button, Vector3 position) { mousePosition = position; SetKey(KeyCode.Mouse0 + button); }
+        /// <summary>Stand-in: the axis keeps this value until set again.</summary>
+        public static void SetAxis(string name, float value) => axes[name] = value;
+        /// <summary>Stand-in: a touch for this frame (Began, Moved or Ended).</summary>
+        public static void SetTouch(Touch touch) { touchList.RemoveAll(t => t.fingerId == touch.fingerId); touchList.Add(touch); }
+
+        public static Vector3 mousePosition { get; private set; }
+        public static bool anyKey => held.Count > 0;
+        public static bool anyKeyDown => down.Count > 0;
+        public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+        public static bool GetKey(KeyCode key) => held.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
+        public static float GetAxisRaw(string axisName) => Math.Sign(GetAxis(axisName));
+        public static int touchCount => touchList.Count;
+        public static Touch GetTouch(int index) => touchList[index];
+        public static Touch[] touches => touchList.ToArray();
+        public static bool touchSupported => Application.isMobilePlatform;
+    }
+}

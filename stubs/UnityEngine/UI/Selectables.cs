@@ -1,0 +1,128 @@
+// Stand-in for Unity's UnityEngine.UI controls: Selectable, Button, Toggle, Slider, InputField, Dropdown; value changes raise onValueChanged.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Selectable : UIBehaviour
+    {
+        public Graphic targetGraphic;
+        public bool interactable { get; set; } = true;
+        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
+
+        // As in Unity, a control without a target graphic takes the one on its own object.
+        protected virtual void Awake() { if (targetGraphic == null) targetGraphic = GetComponent<Graphic>(); }
+
+        public virtual bool IsInteractable() { return interactable; }
+
+        public virtual void Select()
+        {
+            EventSystem es = EventSystem.current;
+            if (es != null) es.SetSelectedGameObject(gameObject);
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        public UnityEvent onClick = new UnityEvent();
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) onClick.Invoke();
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
+        bool m_IsOn;
+
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) isOn = !isOn;
+        }
+    }
+
+    // The range is set in the editor, unknown here, so the value is kept as set.
+    public class Slider : Selectable
+    {
+        public UnityEvent<float> onValueChanged = new UnityEvent<float>();
+        float m_Value;
+
+        public float value
+        {
+            get { return m_Value; }
+            set { if (m_Value == value) return; m_Value = value; onValueChanged.Invoke(value); }
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        public UnityEvent<string> onValueChanged = new UnityEvent<string>();
+        public UnityEvent<string> onEndEdit = new UnityEvent<string>();
+        string m_Text = "";
+
+        public string text
+        {
+            get { return m_Text; }
+            set { value = value ?? ""; if (m_Text == value) return; m_Text = value; onValueChanged.Invoke(value); }
+        }
+
+        public void ActivateInputField() { if (IsActive() && IsInteractable()) Select(); }
+    }
+
+    public class Dropdown : Selectable
+    {
+        [Serializable]
+        public class OptionData
+        {
+            public string text;
+            public OptionData() { }
+            public OptionData(string text) { this.text = text; }
+        }
+
+        public Text captionText;
+        public UnityEvent<int> onValueChanged = new UnityEvent<int>();
+        List<OptionData> m_Options = new List<OptionData>();
+        int m_Value;
+
+        public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
+
+        public int value
+        {
+            get { return m_Value; }
+            set
+            {
+                if (value == m_Value || m_Options.Count == 0) return;
+                m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
+                RefreshShownValue();
+                onValueChanged.Invoke(m_Value);
+            }
+        }
+
+        public void AddOptions(List<string> options)
+        {
+            foreach (string option in options) m_Options.Add(new OptionData(option));
+            RefreshShownValue();
+        }
+
+        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
+
+        public void RefreshShownValue()
+        {
+            if (captionText == null) return;
+            captionText.text = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)].text : "";
+        }
+
+        // The option list is never opened in the stand-in (nothing is drawn), so there is none to close.
+        public void Hide() { }
+    }
+}

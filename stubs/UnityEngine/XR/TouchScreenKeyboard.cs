@@ -1,0 +1,25 @@
+// Stand-in for UnityEngine.TouchScreenKeyboard: the system on-screen keyboard, shown only on Android (Application.platform); nothing is drawn.
+namespace UnityEngine
+{
+    public enum TouchScreenKeyboardType { Default }
+
+    public class TouchScreenKeyboard
+    {
+        private static TouchScreenKeyboard current;
+
+        /// <summary>Hides the keyboard's own text line above it.</summary>
+        public static bool hideInput { get; set; }
+        public static bool visible => current != null && current.active;
+
+        public string text { get; set; }
+        public bool active { get; set; }
+
+        /// <summary>Opens a keyboard in place of the one open before.</summary>
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default)
+        {
+            if (current != null) current.active = false;
+            current = new TouchScreenKeyboard { text = text, active = Application.platform == RuntimePlatform.Android };
+            return current;
+        }
+    }
+}
