@@ -21,7 +21,8 @@ namespace Player
         public GameObject Obj(string name, params Type[] components)
         {
             if (!named.TryGetValue(name, out GameObject go) || go == null) named[name] = go = new GameObject(name);
-            foreach (Type t in components) if (go.GetComponent(t) == null) go.AddComponent(t);
+            foreach (Type t in components)
+                if (go.GetComponent(t) == null && go.AddComponent(t) is Button) Child(go, "Text", typeof(Text));
             return go;
         }
         public T Script<T>(string objectName = null) where T : Component => (T)Obj(objectName ?? typeof(T).Name, typeof(T)).GetComponent(typeof(T));

@@ -5,6 +5,8 @@ using StoreManeger;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.InputSystem.UI;
+using UnityEngine.XR.Interaction.Toolkit.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -53,9 +55,14 @@ namespace Player
             }, typeof(Button));
             Login login = b.Script<Login>();
             b.Script<MainMenuUI>();
-            b.Script<SwitchLoginCanvasMode>();
+            SwitchLoginCanvasMode canvasMode = b.Script<SwitchLoginCanvasMode>();
+            canvasMode.eventSystem = b.Obj("EventSystem", typeof(InputSystemUIInputModule), typeof(XRUIInputModule));
+            canvasMode.mainCamera = b.Obj("Main Camera").GetComponent<Camera>();
             b.Fill();
             login.inputFields.AddRange(new[] { login.Input_User, login.Input_Password });
+            foreach (GameObject hidden in new[] { login.Store_Frame, login.Register_Frame, login.Register_Frame2, login.Activation_Frame, login.Img_Load,
+                login.Img_Load_Shopping, login.Img_Register_load, login.Img_Activation_load, login.Login_Instructions })
+                hidden.SetActive(false);
             b.Wire();
         }
     }

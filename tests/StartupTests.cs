@@ -14,7 +14,7 @@ namespace Tests
             using var h = new Harness();
             Harness.Until(() => StoreData.ins.storeDataIsLoaded, what: "store data");
             Assert.Equal(new[] { "Main Street Market", "Corner Shop" }, StoreData.ins.tableData.rows.Select(r => r.name));
-            Harness.Until(() => GetUsersData.ins.tableData.rows.Count > 0, what: "users");
+            Harness.Until(() => GetUsersData.ins.tableData.rows?.Count > 0, what: "users");
             Assert.Contains(GetUsersData.ins.tableData.rows, u => u.name == "customer");
             Harness.Until(() => AvatarDownloader.ins.char_BtnList.Count == 2, what: "avatar buttons");
             Harness.Frame();

@@ -157,7 +157,7 @@ public class ItemsEditor : MonoBehaviour
         dropdownStores.RefreshShownValue(); // Refresh the dropdown display
         // This selects index 0 at start. If there are no stores, the map is empty and only an
         // error is logged.
-        HandleDropdownSelection(0); // Handle the initial selection
+        HandleDropdownSelection(isNormalAdmin ? dropdownIndexToIdMap.FirstOrDefault(p => p.Value == Login.ins.AdminOwn).Key : 0); // Handle the initial selection
 
 
         dropdownType.ClearOptions();
@@ -1061,7 +1061,7 @@ public class ItemsEditor : MonoBehaviour
         // Only the first picked path is used. On cancel bundleFilePath is cleared, so a later type
         // "0" upload gets a null path.
         FileBrowser.ShowLoadDialog(
-            (paths) => { OpenPreviewImage(paths[0]); bundleFilePath = paths[0]; },
+            (paths) => { OpenPreviewImage(paths[0]); if (dialogType == "Bundle") bundleFilePath = paths[0]; },
             () => { Debug.Log("Canceled"); bundleFilePath = null; },
             FileBrowser.PickMode.Files, false, null, null, "Select File", "Select");
     }

@@ -124,7 +124,8 @@ namespace UnityEngine.EventSystems
                 foreach (Component c in t.gameObject.GetComponents<Component>())
                     if (c is T h && (!(c is Behaviour b) || b.isActiveAndEnabled)) handlers.Add(h);
                 if (handlers.Count == 0) continue;
-                foreach (T h in handlers) call(h);
+                // As Unity's ExecuteEvents: a handler's exception is logged and the frame goes on.
+                foreach (T h in handlers) try { call(h); } catch (Exception e) { Debug.LogException(e is System.Reflection.TargetInvocationException && e.InnerException != null ? e.InnerException : e); }
                 return true;
             }
             return false;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Physics, Ray, and RaycastHit: raycasts against box colliders, trigger enter/exit each fixed step.
+// Stand-in for UnityEngine.Physics, Ray and RaycastHit: raycasts against box colliders, trigger enter/exit each fixed step.
 using System;
 using System.Collections.Generic;
 using System.Linq;
