@@ -63,6 +63,7 @@ namespace Player
             foreach (GameObject hidden in new[] { login.Store_Frame, login.Register_Frame, login.Register_Frame2, login.Activation_Frame, login.Img_Load,
                 login.Img_Load_Shopping, login.Img_Register_load, login.Img_Activation_load, login.Login_Instructions })
                 hidden.SetActive(false);
+            login.Btn_Start_Shopping.onClick.AddListener(login.Select_Store);
             b.Wire();
         }
     }

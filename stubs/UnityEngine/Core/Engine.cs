@@ -83,12 +83,15 @@ namespace UnityEngine
         public static event Action FixedStepped;
         /// <summary>Raised at the very end of each frame.</summary>
         public static event Action FrameEnded;
+        /// <summary>Raised by Reset, so stand-in parts drop their own state.</summary>
+        public static event Action Resetting;
 
         public static void Reset()
         {
             foreach (GameObject g in objects.ToArray()) g.destroyed = true;
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); pendingDestroy.Clear();
             deferred = null; pendingSceneLoad = null; fixedAccumulator = 0;
+            Resetting?.Invoke();
         }
 
         internal static void Register(GameObject go) => objects.Add(go);

@@ -101,6 +101,7 @@ namespace UnityEngine.EventSystems
                 case InputField x: return "InputField \"" + x.text + "\"";
                 case TMP_InputField x: return "InputField \"" + x.text + "\"";
                 case Dropdown x: return "Dropdown value=" + x.value + " \"" + (x.value < x.options.Count ? x.options[x.value].text : "") + "\" of " + x.options.Count;
+                case EventSystem x: return "selected=" + (x.currentSelectedGameObject != null ? x.currentSelectedGameObject.name : "none");
                 case TMP_Dropdown x: return "Dropdown value=" + x.value + " \"" + (x.value < x.options.Count ? x.options[x.value].text : "") + "\" of " + x.options.Count;
                 default: return null;
             }

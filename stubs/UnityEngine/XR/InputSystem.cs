@@ -14,6 +14,7 @@ namespace UnityEngine.InputSystem
     {
         /// <summary>The enabled actions, where InputDriver looks them up by name.</summary>
         internal static readonly List<InputAction> live = new List<InputAction>();
+        static InputAction() { Engine.Resetting += live.Clear; }
 
         [SerializeField] private string m_Name;
         private Vector2 m_Value;

@@ -1,12 +1,6 @@
-// Stand-in for the asset-store on-screen Joystick base class (the first commit's FixedJoystick derives from it), with a copy of its AxisOptions enum.
+// Stand-in for the asset-store on-screen Joystick base class (the first commit's FixedJoystick derives from it); AxisOptions is the first commit's own file, compiled into this project.
 using UnityEngine;
 using UnityEngine.EventSystems;
-
-/// <summary>
-/// The same enum as the first commit's 002_NexusCharacterSystem/src/AxisOptions.cs, which this
-/// assembly cannot see; the game's own copy shadows it there (warning CS0436).
-/// </summary>
-public enum AxisOptions { Both, Horizontal, Vertical }
 
 /// <summary>
 /// A pointer held on the stick gives its offset from the background's centre over the background's

@@ -17,6 +17,7 @@ namespace UnityEngine.Android
         public const string ExternalStorageWrite = "android.permission.WRITE_EXTERNAL_STORAGE";
 
         private static readonly HashSet<string> granted = new HashSet<string>();
+        static Permission() { Engine.Resetting += granted.Clear; }
         private static readonly List<string> pending = new List<string>();
         private static GameObject dialog;
         private static Text label;
