@@ -64,6 +64,7 @@ namespace Player
                 login.Img_Load_Shopping, login.Img_Register_load, login.Img_Activation_load, login.Login_Instructions })
                 hidden.SetActive(false);
             login.Btn_Start_Shopping.onClick.AddListener(login.Select_Store);
+            login.tgl_NeverShow.onValueChanged.AddListener(_ => login.Save_Tutorial_Info());
             b.Wire();
         }
     }

@@ -20,6 +20,30 @@ namespace Tests
             Harness.Frame();
             Assert.False(Harness.Find("StoreData_Load_UI").activeSelf);
             Assert.Equal("Getting stores ready .. Done", Harness.Find("txt_Loading_Status").GetComponent<Text>().text);
+            Assert.True(Harness.Find("Login_Instructions").activeSelf);
+        }
+
+        [Fact]
+        public void RefreshLoadsWhatTheServerNowHolds()
+        {
+            using var h = new Harness();
+            Harness.Until(() => StoreData.ins.storeDataIsLoaded, what: "store data");
+            string stores = Path.Combine(h.ServerData, "db/stores.json");
+            File.WriteAllText(stores, File.ReadAllText(stores).Replace("Corner Shop", "Corner Market"));
+            h.Run("click Refresh");
+            Assert.True(Harness.Find("StoreData_Load_UI").activeSelf);
+            Harness.Until(() => !Harness.Find("StoreData_Load_UI").activeSelf, what: "refresh");
+            Assert.Equal("Corner Market", StoreData.ins.tableData.rows[1].name);
+        }
+
+        [Fact]
+        public void NeverShowHidesTheTutorialWhenAskedAgain()
+        {
+            using var h = new Harness();
+            Harness.Until(() => StoreData.ins.storeDataIsLoaded, what: "store data");
+            h.Run("click tgl_NeverShow");
+            StoreManeger.Login.ins.Get_Tutorial_Info();
+            Assert.False(Harness.Find("Login_Instructions").activeSelf);
         }
 
         [Fact]
