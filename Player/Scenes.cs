@@ -1,5 +1,6 @@
 // The three scenes the code loads, as blank placeholders built in code, and the `add` command's objects.
 using System;
+using System.IO;
 using System.Linq;
 using StoreManeger;
 using TMPro;
@@ -26,7 +27,15 @@ namespace Player
         {
             Type type = SceneBuilder.Game.GetTypes().FirstOrDefault(t => t.Name == script && typeof(MonoBehaviour).IsAssignableFrom(t));
             if (type == null) { Console.WriteLine("> no script named " + script); return; }
-            Engine.Build(() => { var b = new SceneBuilder(); b.Fill(b.Obj(script, type).GetComponent(type)); });
+            Engine.Build(() =>
+            {
+                var b = new SceneBuilder();
+                Component added = b.Obj(script, type).GetComponent(type);
+                // ServerTest's store file: a local store layout, as the login scene saves them.
+                if (added is ServerTest test)
+                    test.storeJson = new TextAsset(File.ReadAllText(Directory.GetFiles(StoreDirectory.LocalAssetsPath, "Store-*.json").OrderBy(f => f).First()));
+                b.Fill(added);
+            });
         }
 
         static void Common(SceneBuilder b)
