@@ -39,7 +39,15 @@ namespace Player
                     case "key": Input.SetKey(Enum.Parse<KeyCode>(w[1], true)); break;
                     case "mouse": Input.SetMouse(int.Parse(w[1]), new Vector3(F(w[2]), F(w[3]), 0)); break;
                     case "axis": Input.SetAxis(string.Join(" ", w.Skip(1).Take(w.Length - 2)), F(w[^1])); break;
-                    case "drag": { Joystick j = Target()?.GetComponentInChildren<Joystick>(); if (j != null) InputDriver.Drag(j, new Vector2(F(w[2]), F(w[3]))); break; }
+                    case "drag":
+                        {
+                            GameObject g = Target();
+                            Joystick j = g?.GetComponentInChildren<Joystick>();
+                            if (j != null) InputDriver.Drag(j, new Vector2(F(w[2]), F(w[3])));
+                            // Anything else that takes drags (e.g. a draggable UI element) gets the pointer at that screen point.
+                            else if (g != null) foreach (IDragHandler d in g.GetComponents<IDragHandler>()) d.OnDrag(new PointerEventData(EventSystem.current) { position = new Vector2(F(w[2]), F(w[3])), pointerDrag = g });
+                            break;
+                        }
                     case "press": Report(InputDriver.Press(w[1]), w[1]); break;
                     case "release": Report(InputDriver.Release(w[1]), w[1]); break;
                     case "value": Report(w.Length > 3 ? InputDriver.SetValue(w[1], new Vector2(F(w[2]), F(w[3]))) : InputDriver.SetValue(w[1], F(w[2])), w[1]); break;

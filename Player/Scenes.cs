@@ -73,6 +73,7 @@ namespace Player
                 login.Img_Load_Shopping, login.Img_Register_load, login.Img_Activation_load, login.Login_Instructions })
                 hidden.SetActive(false);
             login.Btn_Start_Shopping.onClick.AddListener(login.Select_Store);
+            Unfill(b.Script<AvatarDownloader>(), "loadedAvatar"); // set when an avatar loads; Select_Store loads the default when null
             login.tgl_NeverShow.onValueChanged.AddListener(_ => login.Save_Tutorial_Info());
             b.Wire();
         }

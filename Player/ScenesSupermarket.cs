@@ -77,8 +77,7 @@ namespace Player
             Buttons(b, settings, "Change_Settings");
             foreach (string light in new[] { "Light_1", "Light_2" }) SceneBuilder.Child(b.Obj("_Lighting"), light, typeof(Light));
             Under(b, b.Obj("Tutorial_Frame"), "Tutorial_Img", "Tutorial_Img_VR", "Img_Toggle");
-            b.Obj("Tutorial_Img", typeof(Image));
-            b.Obj("Tutorial_Img_VR", typeof(Image));
+            foreach (string hidden in new[] { "Tutorial_Frame", "Tutorial_Img", "Tutorial_Img_VR" }) b.Obj(hidden, typeof(Image)).SetActive(false);
             b.Script<User_Settings>();
 
             // Admin: the shelf's items as elements (with followers), the add and change panels.
@@ -123,6 +122,10 @@ namespace Player
             Unfill(b.Script<Admin_Control>(), "rayInteractor");
             Unfill(b.Script<ItemSearch>("Ch_Item_Dropdown"), "searchInputField", "dropdown");
             Unfill(b.Script<KeepBasketOnFloor>(), "mainCamera");
+            // The quality toggles form a toggle group: one turning on turns the others off first.
+            User_Settings settingsUI = b.Script<User_Settings>();
+            Toggle[] quality = { settingsUI.togglePerformant, settingsUI.toggleBalanced, settingsUI.toggleHighFidelity };
+            foreach (Toggle t in quality) t.onValueChanged.AddListener(on => { if (on) foreach (Toggle other in quality) if (other != t) other.isOn = false; });
             b.Wire();
         }
 
@@ -151,7 +154,7 @@ namespace Player
             doors.transform.localPosition = new Vector3(2, 1, 0);
             BoxCollider trigger = doors.GetComponent<BoxCollider>();
             trigger.isTrigger = true;
-            trigger.size = new Vector3(0.4f, 2.5f, 2f);
+            trigger.size = new Vector3(0.4f, 2.5f, 6f);
             Open_Doors open = doors.GetComponent<Open_Doors>();
             open.Left_Door = SceneBuilder.Child(doors, "Left_Door");
             open.Right_Door = SceneBuilder.Child(doors, "Right_Door");

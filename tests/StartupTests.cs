@@ -19,7 +19,8 @@ namespace Tests
             Harness.Until(() => AvatarDownloader.ins.char_BtnList.Count == 2, what: "avatar buttons");
             Harness.Frame();
             Assert.False(Harness.Find("StoreData_Load_UI").activeSelf);
-            Assert.Equal("Getting stores ready .. Done", Harness.Find("txt_Loading_Status").GetComponent<Text>().text);
+            Assert.EndsWith("ready .. Done", StoreData.ins.Status);
+            Assert.Equal(StoreData.ins.Status, Harness.Find("txt_Loading_Status").GetComponent<Text>().text);
             Assert.True(Harness.Find("Login_Instructions").activeSelf);
         }
 

@@ -334,6 +334,7 @@ public class ItemsEditor : MonoBehaviour
             return;
 
         var item = items[index];
+        bundleFilePath = null; // a bundle picked for another item must not go up with this one
         inputCode.text = item.code;
         inputName.text = item.nam;
         inputBrand.text = item.brand;

@@ -88,7 +88,7 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (GameObject g in objects.ToArray()) g.destroyed = true;
+            foreach (GameObject g in objects.ToArray()) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); pendingDestroy.Clear();
             deferred = null; pendingSceneLoad = null; fixedAccumulator = 0;
             Resetting?.Invoke();
@@ -169,7 +169,7 @@ namespace UnityEngine
         }
         internal static void EnabledChanged(Behaviour c)
         {
-            if (!(c is MonoBehaviour b) || !b.awoken || !b.go.activeInHierarchy) return;
+            if (!(c is MonoBehaviour b) || !b.awoken || !Alive(b) || !b.go.activeInHierarchy) return;
             if (b.enabled) Enable(b); else Disable(b);
         }
 
