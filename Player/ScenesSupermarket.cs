@@ -135,7 +135,7 @@ namespace Player
         {
             p.tag = "Player";
             GameObject offset = SceneBuilder.Child(p, "Camera Offset");
-            offset.transform.localPosition = new Vector3(0, 0.6f, 0);
+            offset.transform.localPosition = new Vector3(0, 0.75f, 0);
             SceneBuilder.Child(offset, "Main Camera", typeof(Camera), typeof(UniversalAdditionalCameraData)).tag = "MainCamera";
             SceneBuilder.Child(p, "Right Controller").transform.localPosition = new Vector3(0.25f, 0.3f, 0.3f);
             SceneBuilder.Child(p, "Left Controller").transform.localPosition = new Vector3(-0.25f, 0.3f, 0.3f);

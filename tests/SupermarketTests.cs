@@ -8,6 +8,7 @@ using UnityEngine.Animations.Rigging;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using URP = UnityEngine.Rendering.Universal.UniversalRenderPipelineAsset;
 
 namespace Tests
 {
@@ -17,7 +18,7 @@ namespace Tests
         static Harness Enter(string user = "customer", string pass = "shop123", int store = 1, Harness h = null)
         {
             h ??= new Harness();
-            Harness.Until(() => StoreData.ins.storeDataIsLoaded && GetUsersData.ins.tableData.rows?.Count > 0 
+            Harness.Until(() => StoreData.ins.storeDataIsLoaded && GetUsersData.ins.tableData.rows?.Count > 0
                 && AvatarDownloader.ins.is_Avatar_Downloaded && File.Exists(StoreDirectory.AvatarPath + StoreDirectory.defaultAvatar), 30, "start-up data");
             h.Run($"type Input_User {user}", $"type Input_Password {pass}", "click Btn_Login", "wait 0.5");
             if (SceneManager.GetActiveScene().name == "ItemsEditor")
@@ -74,6 +75,7 @@ namespace Tests
             Assert.Equal("mixamorig:Head", avatar.GetComponentInChildren<MultiParentConstraint>().data.constrainedObject.name);
             IKTargetFollowVRRig follow = avatar.GetComponent<IKTargetFollowVRRig>();
             Assert.Equal(Harness.Find("Right_Basket_Handle").transform, follow.rightHand.vrTarget);
+            Assert.Equal((1f, avatar.transform), (Rig.GetComponent<CharController>().Right_Hand_Weight, Harness.Find("Player_Tools").transform.parent));
             Assert.True(Harness.Find("Btn_ShowShoppingCart").activeSelf);
             Assert.False(Harness.Find("Mirror").activeSelf);
 
@@ -86,8 +88,8 @@ namespace Tests
             Assert.Equal(0, moved.x, 2);
             Assert.Equal(1, Rig.position.y, 3);
             Assert.False(avatar.GetComponent<Animator>().GetBool("isWalking"));
-            Vector3 head = follow.head.vrTarget.position;
-            Assert.Equal(head.x, follow.head.ikTarget.position.x, 2);
+            Assert.Equal(0, avatar.transform.position.y, 2);
+            Assert.Equal(follow.head.vrTarget.position.z - 0.05f, follow.head.ikTarget.position.z, 2);
 
             Transform cam = Camera.main.transform;
             h.Run("axis Mouse Y -30", "wait 0.2");
@@ -106,14 +108,14 @@ namespace Tests
         static JsonNode Server(Harness h, string file) => JsonNode.Parse(File.ReadAllText(Path.Combine(h.ServerData, file)));
         static string Basket(Harness h) => Server(h, "db/users.json")["rows"][0]["basket"].ToString();
         // The screen points of store 1's middle and top shelves on board 1 (ahead of the spawn point): A100 and B200.
-        static readonly string[] AddCoffee = { "mouse 0 960 500", "wait 0.1", "click Btn_Add_To_Cart", "wait 0.1" };
-        static readonly string[] AddPoster = { "mouse 0 960 170", "wait 0.1", "click Btn_Add_To_Cart", "wait 0.1" };
+        static readonly string[] AddCoffee = { "mouse 0 960 350", "wait 0.1", "click Btn_Add_To_Cart", "wait 0.1" };
+        static readonly string[] AddPoster = { "mouse 0 960 80", "wait 0.1", "click Btn_Add_To_Cart", "wait 0.1" };
 
         [Fact]
         public void J7_ShoppingFillsTheCartAndCheckingOutSendsTheOrder()
         {
             using Harness h = Enter();
-            h.Run("mouse 0 960 500", "wait 0.1");
+            h.Run("mouse 0 960 350", "wait 0.1");
             Assert.True(Harness.Find("Item_Info_Panel").activeSelf);
             Assert.Equal(new[] { "Coffee -Ex C", "$3.35", "Ground coffee jar" }, new[] { Text("txt_Item_Name"), Text("txt_Item_Price"), Text("txt_Item_Desc") });
             h.Run("click Btn_Add_To_Cart", "wait 0.1");
@@ -151,23 +153,226 @@ namespace Tests
             Assert.True(Harness.Find("_Lighting_Local").activeSelf);
             Assert.False(Harness.Find("_Lighting_With_RP").activeSelf);
             Assert.Equal(0, QualitySettings.GetQualityLevel());
-            Assert.Equal(1.5f, ((UnityEngine.Rendering.Universal.UniversalRenderPipelineAsset)QualitySettings.renderPipeline).renderScale);
+            Assert.Equal(1.5f, ((URP)QualitySettings.renderPipeline).renderScale);
             h.Run("click Btn_Close");
             Assert.False(Harness.Find("Settings_Panel").activeSelf);
+            string layout = Path.Combine(h.ServerData, "res/stores/Store-1.json");
+            System.DateTime before = File.GetLastWriteTimeUtc(layout);
             h.Run("click Btn_Settings", "click Btn_Logout", "wait 2.5");
             Assert.Equal("LoginMenu", SceneManager.GetActiveScene().name);
             Assert.Equal("{\"2\":[{\"itemCode\":\"A102\",\"ItemQty\":3}],\"1\":[{\"itemCode\":\"A100\",\"ItemQty\":1}]}", Basket(h));
-            Assert.StartsWith("{\"boards\":[{", File.ReadAllText(Path.Combine(h.ServerData, "res/stores/Store-1.json")));
+            Assert.True(File.GetLastWriteTimeUtc(layout) > before, "store uploaded");
             // The next start of the Player: a new process, whose render pipeline assets hold their built values.
-            foreach (int level in new[] { 0, 1, 2 }) { QualitySettings.SetQualityLevel(level); ((UnityEngine.Rendering.Universal.UniversalRenderPipelineAsset)QualitySettings.renderPipeline).renderScale = 1; }
+            foreach (int level in new[] { 0, 1, 2 }) { QualitySettings.SetQualityLevel(level); ((URP)QualitySettings.renderPipeline).renderScale = 1; }
             Engine.Reset();
             SceneManager.LoadSceneNow("LoginMenu");
             Enter(h: h);
             Assert.False(Harness.Find("Tutorial_Img").activeSelf);
             Assert.Equal(new[] { "$3.35 1 Coffee -Ex C A100" }, Rows());
             Assert.True(User_Settings.ins.Light_Toggle.isOn && User_Settings.ins.Light_W_Temp.isOn && User_Settings.ins.Light_Local.isOn && User_Settings.ins.togglePerformant.isOn);
-            Assert.Equal(0, QualitySettings.GetQualityLevel());
-            Assert.Equal(1.5f, ((UnityEngine.Rendering.Universal.UniversalRenderPipelineAsset)QualitySettings.renderPipeline).renderScale);
+            h.Run("click Btn_Settings");
+            Assert.Equal((0, 1.5f, 1.5f), (QualitySettings.GetQualityLevel(), ((URP)QualitySettings.renderPipeline).renderScale, User_Settings.ins.renderScaleSlider.value));
+        }
+
+        static string[] Elements() => AdminItemUI.ins.Container.transform.Cast<Transform>().Select(t => t.name).ToArray();
+        static string Ids(string layout, int board, int shelf) => JsonNode.Parse(layout)["boards"][board]["shelves"][shelf]["itemsids"].ToJsonString();
+
+        [Fact]
+        public void J9_TheAdminEditsAShelfAndTheStoreIsSavedAndUploaded()
+        {
+            using Harness h = Enter("admin2", "admin123");
+            Assert.True(Switch_Mode.isAdmin && Admin_Control.ins.enabled && AdminItemUI.ins.enabled);
+            Assert.True(Shelf(0, 1).GetComponent<BoxCollider>().enabled);
+            Assert.Equal((0.1f, "Right Controller"), (Rig.GetComponent<CharController>().Right_Hand_Weight, SystemDetection.Instance.Avatar.GetComponent<IKTargetFollowVRRig>().rightHand.vrTarget.name));
+            // Store 2's first board stands to the left (x -1.5, facing +x): turn the rig to it from 2 m; its middle shelf holds B201, A100.
+            GameObject selection = Shelf(0, 1).transform.Find("Selection").gameObject;
+            h.Run("move PC_Controller 1 1 0 0 -90 0", "mouse 2 960 189", "wait 0.1");
+            Assert.True(selection.activeSelf);
+            h.Run("mouse 2 960 1070", "wait 0.1");
+            Assert.False(selection.activeSelf);
+            h.Run("mouse 0 960 189", "wait 0.1");
+            Assert.True(Harness.Find("Admin_Panel").activeSelf);
+            Assert.Equal(new[] { "B201", "A100" }, Elements());
+            Assert.Equal(new[] { "Board 1", "Shelf 2", "2" }, new[] { Text("txt_Board_Name"), Text("txt_Shelf_Name"), Text("txt_Shelf_Section_Num") });
+            Assert.False(Player_references.ins.charMovement.enabled);
+            // Two new dropdowns, the first set to Corn Flakes (A101): both become elements.
+            h.Run("click Show_Add_New_Items_Panel", "click Add_items_DropDown_Btn", "click Add_items_DropDown_Btn", "pick A102 3", "click Update_admin_panel_items");
+            Assert.Equal(new[] { "B201", "A100", "A101", "A102" }, Elements());
+            // Change A100 to the poster found by search, delete B201, drag A102 to the front.
+            h.Run("click A100", "wait 0.1");
+            Assert.Equal("Coffee -Ex C", Harness.Find("Label").GetComponent<Text>().text);
+            h.Run("type Search post");
+            Assert.Equal(new[] { "Summer Poster" }, AdminItemUI.ins.Ch_Item_Dropdown.options.Select(o => o.text));
+            h.Run("type Search", "pick Ch_Item_Dropdown 4", "click Preview_Item", "click Apply_Item_Changes", "click Btn_Delete", "wait 0.1", "drag A102 -10 0");
+            Assert.Equal(5, AdminItemUI.ins.Ch_Item_Dropdown.options.Count);
+            Assert.Equal(new[] { "A102", "B200", "A101" }, Elements());
+            h.Run("click Update_Data_Locally", "wait 1.5");
+            Assert.Equal("[\"1\",\"5\",\"4\"]", Ids(File.ReadAllText(StoreDirectory.LocalAssetsPath + "Store-2.json"), 0, 1));
+            Assert.Equal("[\"1\",\"5\",\"4\"]", Ids(File.ReadAllText(Path.Combine(h.ServerData, "res/stores/Store-2.json")), 0, 1));
+            Assert.Equal(new[] { "A102-Group", "B200-Group", "A101-Group" }, Groups(Shelf(0, 1)));
+            h.Run("mouse 1 960 189", "wait 0.1");
+            Assert.False(Harness.Find("Admin_Panel").activeSelf);
+            Assert.True(Player_references.ins.charMovement.enabled);
+        }
+
+        // ---- the rules the jobs rest on ----
+
+        [Fact]
+        public void ShelvesKeepTheirOwnSizeFillWholeItemsAndSkipAnItemTheServerLacks()
+        {
+            using var h = new Harness();
+            string layout = Path.Combine(h.ServerData, "res/stores/Store-1.json");
+            File.WriteAllText(layout, File.ReadAllText(layout).Replace("\"w\":\"1.2\"", "\"w\":\"2.4\""));
+            File.Delete(Path.Combine(h.ServerData, "res/assetbundles/win/A100.bundle"));
+            Enter(h: h);
+            ChargeShelf first = Shelf(0, 0);
+            Assert.Equal("1.2", first.theShelf.w);
+            Assert.Equal(new[] { "A101-Group" }, Groups(first));
+            Assert.Equal(Vector3.zero, first.transform.Find("A101-Group").localPosition);
+            ShelfSection cereal = first.shelfSections[1];
+            Assert.Equal((0.6f, 3, 1, 1), (cereal.w, cereal.widthNum, cereal.heightNum, cereal.depthNum));
+            Assert.Empty(Groups(Shelf(0, 2)));
+            ShelfSection poster = Shelf(0, 1).shelfSections[0];
+            Assert.Equal((4, 1, 25), (poster.widthNum, poster.heightNum, poster.depthNum));
+            Assert.Equal(new Vector3(1.2f, 0.4f, 0.5f), poster.ItemsGroupBoxCollider.size);
+            Assert.False(File.Exists(StoreDirectory.LocalAssetBundlesPath + "A100.bundle"));
+        }
+
+        [Fact]
+        public void AssetsComeFromTheDiskOnceSavedAndBundlesKeepTheirLowMaterials()
+        {
+            using var h = new Harness();
+            Harness.Until(() => StoreData.ins.storeDataIsLoaded, what: "store data");
+            h.Run("pick dropdown_Stores 1", "add AssetsDownloader");
+            AssetsDownloader assets = AssetsDownloader.ins;
+            bool? Load(string code)
+            {
+                bool? ok = null;
+                assets.StartCoroutine(assets.DownloadAsset(code, r => ok = r));
+                Harness.Until(() => ok != null, what: code);
+                return ok;
+            }
+            Assert.True(Load("A100") & Load("B200"));
+            Assert.True(File.Exists(StoreDirectory.LocalAssetBundlesImgPath + "B200.png"));
+            Harness.Until(() => File.Exists(StoreDirectory.LocalAssetItemsThumpPath + "A100.png"), what: "thumb");
+            foreach (string f in new[] { "assetbundles/win/A100.bundle", "images/B200.png" }) File.Delete(Path.Combine(h.ServerData, "res", f));
+            Assert.True(Load("A100") & Load("B200"));
+            Renderer jar = assets.loadedAssets["A100"].GetComponentInChildren<Renderer>();
+            Assert.Equal(new[] { "Coffee_low" }, jar.sharedMaterials.Select(m => m.name));
+            Assert.Equal("Universal Render Pipeline/Simple Lit", jar.sharedMaterials[0].shader.name);
+            Assert.Equal("Coffee_high", assets.assetsHighMats["A1000"].name);
+            StoreData.itemsCodeDictionary["A101"].info.type = "5";
+            Assert.False(Load("A101"));
+            Assert.False(File.Exists(StoreDirectory.LocalAssetBundlesPath + "A101.bundle"));
+        }
+
+        [Theory]
+        [InlineData("WindowsPlayer", false, SystemDetection.PlatformType.PC_Device)]
+        [InlineData("OSXEditor", true, SystemDetection.PlatformType.XR_Device)]
+        [InlineData("Android", false, SystemDetection.PlatformType.Android_Device)]
+        [InlineData("Android", true, SystemDetection.PlatformType.XR_Device)]
+        [InlineData("WebGLPlayer", false, SystemDetection.PlatformType.PC_Device)]
+        public void SystemDetectionPicksTheRigForThePlatform(string platform, bool xr, SystemDetection.PlatformType expected)
+        {
+            using var h = new Harness(null, false);
+            System.Environment.SetEnvironmentVariable("UNITY_PLATFORM", platform);
+            UnityEngine.XR.XRSettings.enabled = xr;
+            try
+            {
+                h.Run("add SystemDetection");
+                Assert.Equal(expected, SystemDetection.Instance.platformType);
+            }
+            finally { System.Environment.SetEnvironmentVariable("UNITY_PLATFORM", null); UnityEngine.XR.XRSettings.enabled = false; }
+        }
+
+        [Fact]
+        public void WalkingBackwardPlaysTheWalkClipInReverseAndTheRigFollowsItsTargets()
+        {
+            using Harness h = Enter();
+            Animator animator = SystemDetection.Instance.Avatar.GetComponent<Animator>();
+            animator.Play("Walk", 1, 0.01f);
+            float z = Rig.position.z;
+            h.Run("axis Vertical -1", "wait 0.1");
+            Assert.True(Rig.position.z < z - 0.1f);
+            Assert.Equal(0, animator.speed);
+            Assert.InRange(animator.GetCurrentAnimatorStateInfo(1).normalizedTime, 0.8f, 0.99f);
+            h.Run("axis Vertical 0", "wait 0.1");
+            Assert.Equal(1, animator.speed);
+
+            var map = new VRMap { vrTarget = new GameObject("tracked").transform, ikTarget = new GameObject("ik").transform, trackingPositionOffset = new Vector3(0, 0, 1), trackingRotationOffset = new Vector3(0, 0, 30) };
+            map.vrTarget.position = new Vector3(1, 2, 3);
+            map.vrTarget.eulerAngles = new Vector3(0, 90, 0);
+            map.Map();
+            Assert.True(Vector3.Distance(new Vector3(2, 2, 3), map.ikTarget.position) < 1e-4f);
+            Assert.True(Vector3.Distance(new Vector3(0, 90, 30), map.ikTarget.eulerAngles) < 1e-3f);
+        }
+
+        [Fact]
+        public void TheSavedBasketChangesOnlyThisStoresEntry()
+        {
+            using Harness h = Enter();
+            RowData me = GetUsersData.ins.tableData.rows[0];
+            me.basket = "{\"1\":[{\"itemCode\":\"A101\",\"ItemQty\":5}],\"2\":[{\"itemCode\":\"A102\",\"ItemQty\":3}]}";
+            h.Run(AddCoffee);
+            Assert.Equal("A100", Basket_Updates.ins.GetBasketItems()["1"].Single().itemCode);
+            bool done = false;
+            void Save() { done = false; Basket_Updates.ins.StartCoroutine(Save_()); }
+            System.Collections.IEnumerator Save_() { yield return Basket_Updates.ins.UpdateOrAddItemToBasket(1); done = true; }
+            Save();
+            Harness.Until(() => done);
+            Assert.Equal("{\"1\":[{\"itemCode\":\"A100\",\"ItemQty\":1}],\"2\":[{\"itemCode\":\"A102\",\"ItemQty\":3}]}", Basket(h));
+            Object.DestroyImmediate(Basket_Items.ins._Container.transform.GetChild(0).gameObject);
+            Save();
+            Harness.Until(() => done);
+            Assert.Equal("{\"2\":[{\"itemCode\":\"A102\",\"ItemQty\":3}]}", Basket(h));
+        }
+
+        [Fact]
+        public void AnOrderThatCannotBeSentKeepsTheCart()
+        {
+            using Harness h = Enter();
+            h.Run(AddCoffee);
+            h.Server.StopAsync().Wait();
+            h.Run("click Btn_ShowShoppingCart", "click Check_Out_Order");
+            Harness.Until(() => Basket_Items.ins.Error_Img.activeSelf, what: "error");
+            Assert.Equal("Error sending order, please try later.", Text("txt_Cover"));
+            Assert.False(User_Settings.ins.Btn_Settings.interactable);
+            h.Run("wait 1.3");
+            Assert.False(Harness.Find("Cart_Panel_Cover").activeSelf);
+            Assert.True(User_Settings.ins.Btn_Settings.interactable);
+            Assert.Equal(new[] { "$3.35 1 Coffee -Ex C A100" }, Rows());
+        }
+
+        [Fact]
+        public void SettingsStayShutWhileTheCartIsOpenAndTheQualityAndScaleFollowTheirControls()
+        {
+            using Harness h = Enter();
+            h.Run("click Btn_ShowShoppingCart", "key Escape", "wait 0.1", "click Btn_Settings");
+            Assert.False(Harness.Find("Settings_Panel").activeSelf || User_Settings.Is_Show_Settings);
+            h.Run("click Btn_ShowShoppingCart", "click Btn_Settings", "pick toggleHighFidelity 1", "pick renderScaleSlider 3");
+            Assert.True(Harness.Find("Settings_Panel").activeSelf);
+            Assert.Equal((2, false), (QualitySettings.GetQualityLevel(), User_Settings.ins.toggleBalanced.isOn));
+            Assert.Equal((2f, "3.0"), (((URP)QualitySettings.renderPipeline).renderScale, Text("txt_Render_Scale")));
+            h.Run("pick renderScaleSlider 0.2", "key Escape", "wait 0.1");
+            Assert.Equal(0.5f, PlayerPrefs.GetFloat("RenderScale", 0));
+            Assert.Equal(2, PlayerPrefs.GetInt("QualityLevel", 0));
+        }
+
+        [Fact]
+        public void AdminEditsGoToTheClickedShelfOfTheClickedBoard()
+        {
+            using Harness h = Enter("admin2", "admin123");
+            // Board 2 stands to the right; its middle shelf has the running id 14 and holds A102, B201.
+            h.Run("move PC_Controller -1 1 0 0 90 0", "mouse 0 960 189", "wait 0.1", "click A102", "click Remove_item");
+            Assert.Equal(new[] { "A102", "B201" }, Elements());
+            Assert.Equal((2, 14), (Admin_Control.ins.board_id, Admin_Control.ins.shelf_id));
+            h.Run("pick Ch_Item_Dropdown 4", "click Show_Add_New_Items_Panel");
+            AdminItemUI.ins.Show_Change_Admin_Items_Panel("A102");
+            Assert.Equal(4, AdminItemUI.ins.Ch_Item_Dropdown.value);
+            h.Run("click Btn_Delete", "wait 0.1", "click Update_Data_Locally", "wait 1");
+            Assert.Equal(new[] { "2" }, StoreData.ins.theStore.boards[1].shelves[1].itemsids);
+            Assert.Equal(new[] { "B201-Group" }, Groups(Shelf(1, 1)));
+            Assert.Equal("[\"2\"]", Ids(File.ReadAllText(Path.Combine(h.ServerData, "res/stores/Store-2.json")), 1, 1));
         }
     }
 }

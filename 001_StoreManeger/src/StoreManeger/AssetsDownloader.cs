@@ -302,7 +302,7 @@ namespace StoreManeger
                                     // materials.
                                     if (!assetsHighMats.ContainsKey(code + k))
                                     {
-                                        loadedMats[k].shader = newUrbanShader;
+                                        loadedMats[k + len].shader = newUrbanShader;
                                         assetsHighMats.Add(code + k, loadedMats[k + len]);
                                     }
                                 }

@@ -501,6 +501,7 @@ namespace StoreManeger
                 {
                     if (AdminOwn != 9999)
                     {
+                        StoreData.ins.ReadFromLocal(AdminOwn);
                         Selected_Store = "Store_" + StoreData.ins.Get_Store_Type(AdminOwn);
                         StartCoroutine(LoadSceneAsync("Supermarket"));
 

@@ -338,6 +338,10 @@ namespace StoreManeger
             // With no saved value, quality index 1 is used.
             int savedQuality = PlayerPrefs.GetInt("QualityLevel", 1);
             QualitySettings.SetQualityLevel(savedQuality); // Sync profile with Quality Level
+            // The scale is applied before the toggles below, whose SetQuality saves the current scale.
+            float savedScale = PlayerPrefs.GetFloat("RenderScale", 1.0f);
+            UniversalRenderPipelineAsset urp = (UniversalRenderPipelineAsset)QualitySettings.renderPipeline;
+            urp.renderScale = savedScale;
 
             // If a name is missing from QualitySettings.names, IndexOf returns -1, which never
             // equals a valid level, so that toggle stays off.
@@ -347,11 +351,6 @@ namespace StoreManeger
 
             // With no saved scale, 1.0 is used. The saved value is applied to URP without the
             // 0.5–2.0 clamp used by SetRenderScale.
-            float savedScale = PlayerPrefs.GetFloat("RenderScale", 1.0f);
-
-            UniversalRenderPipelineAsset urp = (UniversalRenderPipelineAsset)QualitySettings.renderPipeline;
-            urp.renderScale = savedScale;
-
             renderScaleSlider.value = savedScale;            
             txt_Render_Scale.text = savedScale.ToString("F1");
         }        

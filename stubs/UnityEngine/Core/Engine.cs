@@ -287,7 +287,7 @@ namespace UnityEngine
                     }
             }
             Type vt = v.GetType();
-            if (vt.IsClass && vt.IsSerializable && vt.Assembly != typeof(object).Assembly)
+            if (vt.IsClass && vt.IsDefined(typeof(SerializableAttribute), false) && vt.Assembly != typeof(object).Assembly)
             {
                 object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
                 foreach (FieldInfo f in vt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
