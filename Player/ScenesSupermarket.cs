@@ -27,6 +27,7 @@ namespace Player
             spawn.transform.position = new Vector3(0, 1, 0);
             SystemDetection detection = b.Script<SystemDetection>("CharacterSystem");
             detection.SpwanPoint = spawn.transform;
+            // The XR rig has only the desktop rig's parts so far (J11 needs its XROrigin, controllers and interactors).
             Set(detection, "Controllers", new Controllers { PC_Controller = Rig(b, "PC_Controller", false), Android_Controller = Rig(b, "Android_Controller", true), XR_Controller = Rig(b, "XR_Controller", false) });
 
             // The basket the player carries: its handles hold the hands, its base opens the doors.

@@ -1,5 +1,6 @@
-// Stand-in for Unity's UnityEngine.EventSystems: UIBehaviour, EventSystem, event data, pointer and drag handler interfaces, input modules.
+// Stand-in for Unity's UnityEngine.EventSystems: UIBehaviour, EventSystem, event data, pointer, drag and select handler interfaces, EventTrigger (Select/Deselect), input modules.
 using System.Collections.Generic;
+using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
@@ -26,7 +27,16 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
 
-        public void SetSelectedGameObject(GameObject selected) { m_CurrentSelected = selected; }
+        // As Unity: the object left gets OnDeselect, then the one selected OnSelect (enabled handlers on that object).
+        public void SetSelectedGameObject(GameObject selected)
+        {
+            if (selected == m_CurrentSelected) return;
+            var data = new BaseEventData(this);
+            if (m_CurrentSelected != null) foreach (IDeselectHandler h in m_CurrentSelected.GetComponents<IDeselectHandler>()) if (Enabled(h)) h.OnDeselect(data);
+            m_CurrentSelected = selected;
+            if (selected != null) foreach (ISelectHandler h in selected.GetComponents<ISelectHandler>()) if (Enabled(h)) h.OnSelect(data);
+        }
+        static bool Enabled(object handler) { return !(handler is Behaviour b) || b.isActiveAndEnabled; }
 
         // No layout is drawn, so the pointer is over UI only just after the Player clicked a UI object.
         public bool IsPointerOverGameObject() { return pointerOverUI; }
@@ -71,6 +81,24 @@ namespace UnityEngine.EventSystems
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+
+    public enum EventTriggerType { Select = 9, Deselect = 10 }
+
+    // The scene's event trigger on a UI object: its entries call their listeners when the object is selected or left.
+    public class EventTrigger : MonoBehaviour, ISelectHandler, IDeselectHandler
+    {
+        [System.Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+        [System.Serializable] public class Entry { public EventTriggerType eventID; public TriggerEvent callback = new TriggerEvent(); }
+
+        public List<Entry> triggers = new List<Entry>();
+
+        void Execute(EventTriggerType id, BaseEventData eventData) { foreach (Entry e in triggers) if (e.eventID == id) e.callback.Invoke(eventData); }
+        public virtual void OnSelect(BaseEventData eventData) { Execute(EventTriggerType.Select, eventData); }
+        public virtual void OnDeselect(BaseEventData eventData) { Execute(EventTriggerType.Deselect, eventData); }
+    }
 
     public abstract class BaseInputModule : UIBehaviour { }
     // Reads no devices: the Player's commands drive the UI through UIDriver.

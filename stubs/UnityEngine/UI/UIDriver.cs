@@ -101,7 +101,9 @@ namespace UnityEngine.EventSystems
                 case InputField x: return "InputField \"" + x.text + "\"";
                 case TMP_InputField x: return "InputField \"" + x.text + "\"";
                 case Dropdown x: return "Dropdown value=" + x.value + " \"" + (x.value < x.options.Count ? x.options[x.value].text : "") + "\" of " + x.options.Count;
-                case EventSystem x: return "selected=" + (x.currentSelectedGameObject != null ? x.currentSelectedGameObject.name : "none");
+                case EventSystem x: return "selected=" + (x.currentSelectedGameObject != null ? x.currentSelectedGameObject.name : "none")
+                    + (TouchScreenKeyboard.visible ? " keyboard=open" + (TouchScreenKeyboard.hideInput ? " input hidden" : "") : "");
+                case Joystick x: return "Joystick " + x.Direction;
                 case TMP_Dropdown x: return "Dropdown value=" + x.value + " \"" + (x.value < x.options.Count ? x.options[x.value].text : "") + "\" of " + x.options.Count;
                 default: return null;
             }
