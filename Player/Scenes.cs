@@ -67,6 +67,7 @@ namespace Player
             SwitchLoginCanvasMode canvasMode = b.Script<SwitchLoginCanvasMode>();
             canvasMode.eventSystem = b.Obj("EventSystem", typeof(InputSystemUIInputModule), typeof(XRUIInputModule));
             canvasMode.mainCamera = b.Obj("Main Camera").GetComponent<Camera>();
+            XRLoginParts(b, canvasMode);
             b.Fill();
             login.inputFields.AddRange(new[] { login.Input_User, login.Input_Password });
             foreach (GameObject hidden in new[] { login.Store_Frame, login.Register_Frame, login.Register_Frame2, login.Activation_Frame, login.Img_Load,

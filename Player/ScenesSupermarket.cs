@@ -27,8 +27,7 @@ namespace Player
             spawn.transform.position = new Vector3(0, 1, 0);
             SystemDetection detection = b.Script<SystemDetection>("CharacterSystem");
             detection.SpwanPoint = spawn.transform;
-            // The XR rig has only the desktop rig's parts so far (J11 needs its XROrigin, controllers and interactors).
-            Set(detection, "Controllers", new Controllers { PC_Controller = Rig(b, "PC_Controller", false), Android_Controller = Rig(b, "Android_Controller", true), XR_Controller = Rig(b, "XR_Controller", false) });
+            Set(detection, "Controllers", new Controllers { PC_Controller = Rig(b, "PC_Controller", false), Android_Controller = Rig(b, "Android_Controller", true), XR_Controller = XRRig(Rig(b, "XR_Controller", false)) });
 
             // The basket the player carries: its handles hold the hands, its base opens the doors.
             GameObject cart = b.Obj("Shopping_Cart", typeof(BoxCollider));
@@ -116,6 +115,7 @@ namespace Player
 
             b.Script<SwitchCanvasMode>();
             b.Script<KeepBasketOnFloor>();
+            XRSceneParts(b);
             b.Fill();
             // References the code sets itself once the rig exists stay empty, as in the scene file.
             Unfill(b.Script<Player_references>(), "systemDetection", "charMovement", "characterController", "IKRig", "mainCamera", "xrOrigin", "xrInteractionManager");
@@ -127,6 +127,7 @@ namespace Player
             User_Settings settingsUI = b.Script<User_Settings>();
             Toggle[] quality = { settingsUI.togglePerformant, settingsUI.toggleBalanced, settingsUI.toggleHighFidelity };
             foreach (Toggle t in quality) t.onValueChanged.AddListener(on => { if (on) foreach (Toggle other in quality) if (other != t) other.isOn = false; });
+            Keyboard(b);
             b.Wire();
         }
 

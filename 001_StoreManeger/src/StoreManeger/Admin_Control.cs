@@ -241,9 +241,9 @@ namespace StoreManeger
                             for (int i = 0; i < count; i++)
                             {
                                 code = raycastHit.collider.GetComponent<ChargeShelf>().theShelf.Items()[i].info.code.ToString();
-                                // Unlike the desktop path, this calls GetModel for every type,
-                                // including 2D image items.
-                                model = raycastHit.collider.transform.GetComponent<ChargeShelf>().theShelf.Items()[i].info.GetModel().name;
+                                // As the desktop path: a 2D image item has no model, its name stands in.
+                                ItemInfo info = raycastHit.collider.transform.GetComponent<ChargeShelf>().theShelf.Items()[i].info;
+                                model = info.type == "11" ? info.nam : info.GetModel().name;
 
                                 AdminItemUI.ins.Create_Items_In_Admin_Panel(code);
                             }

@@ -166,6 +166,8 @@ namespace UnityEngine
                 Type t = n == null ? null : typeof(GameObject).Assembly.GetType("UnityEngine." + n);
                 if (t != null) go.AddComponent(t);
             }
+            // As in Unity the renderer starts with the default material.
+            go.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "Default-Material" };
             return go;
         }
     }

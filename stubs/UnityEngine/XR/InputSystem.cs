@@ -56,11 +56,19 @@ namespace UnityEngine.InputSystem
             m_Value = value;
             if (value == Vector2.zero)
             {
-                if (old != Vector2.zero) canceled?.Invoke(new CallbackContext(this));
+                if (old != Vector2.zero) Raise(canceled);
                 return;
             }
-            if (old == Vector2.zero) started?.Invoke(new CallbackContext(this));
-            if (old != value) performed?.Invoke(new CallbackContext(this));
+            if (old == Vector2.zero) Raise(started);
+            if (old != value) Raise(performed);
+        }
+
+        /// <summary>As Unity's input system: a callback's exception is logged and the other callbacks still run.</summary>
+        private void Raise(Action<CallbackContext> callbacks)
+        {
+            if (callbacks == null) return;
+            foreach (Action<CallbackContext> call in callbacks.GetInvocationList())
+                try { call(new CallbackContext(this)); } catch (Exception e) { Debug.LogException(e); }
         }
 
         internal bool Matches(string actionName) =>

@@ -6,6 +6,7 @@ namespace UnityEngine
     public class TouchScreenKeyboard
     {
         private static TouchScreenKeyboard current;
+        static TouchScreenKeyboard() { Engine.Resetting += () => { current = null; hideInput = false; }; }
 
         /// <summary>Hides the keyboard's own text line above it.</summary>
         public static bool hideInput { get; set; }
