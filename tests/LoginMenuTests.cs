@@ -44,7 +44,7 @@ namespace Tests
             Assert.False(Harness.Find("Store_Frame").activeSelf);
             LogIn(h, "newbie", "newbie123");
             Assert.Equal("Activate your account", Status);
-            Assert.True(Harness.Find("Activation_Frame").activeSelf);
+            Harness.Until(() => Harness.Find("Activation_Frame").activeSelf, what: "activation frame");
             Harness.Until(() => Code(h, "4") != null, what: "activation code");
         }
 
@@ -89,17 +89,17 @@ namespace Tests
         {
             using var h = Loaded();
             h.Run("type Input_New_User dana", "type Input_New_Password pw1", "type Input_Phone 555", "type Input_email dana@example.com",
-                "type Input_Address 1 Road", "type Input_City Irbid", "click Btn_Register", "wait 1");
-            Assert.Equal("Your account has been created, Activate it", Status);
+                "type Input_Address 1 Road", "type Input_City Irbid", "click Btn_Register");
+            Harness.Until(() => Status == "Your account has been created, Activate it", what: Status);
             Assert.True(Harness.Find("Activation_Frame").activeSelf);
             string id = AddUser.ins.RegisteredUser;
             Harness.Until(() => Code(h, id) != null, what: "activation code");
             h.Run("click Btn_Activate", "wait 0.2");
             Assert.Equal("Enter OTP correctly !", Status);
-            h.Run("type Input_OTP 000000", "click Btn_Activate", "wait 0.5");
-            Assert.Equal("Wrong activation number, check OTP and try later", Status);
-            h.Run($"type Input_OTP {Code(h, id)}", "click Btn_Activate", "wait 0.5");
-            Assert.Equal("User account activated successfully , log in", Status);
+            h.Run("type Input_OTP 000000", "click Btn_Activate");
+            Harness.Until(() => Status == "Wrong activation number, check OTP and try later", what: Status);
+            h.Run($"type Input_OTP {Code(h, id)}", "click Btn_Activate");
+            Harness.Until(() => Status == "User account activated successfully , log in", what: Status);
             LogIn(h, "dana", "pw1");
             Assert.True(Harness.Find("Store_Frame").activeSelf);
         }
@@ -113,8 +113,8 @@ namespace Tests
             Assert.Equal("Please fill all information correctly", Status);
             h.Run("type Input_email dana@example.com", "type Input_City  ", "click Btn_Register");
             Assert.Equal("Please fill all information correctly", Status);
-            h.Run("type Input_City Irbid", "type Input_New_User Customer", "click Btn_Register", "wait 0.3");
-            Assert.Equal("User exists, try another name", Status);
+            h.Run("type Input_City Irbid", "type Input_New_User Customer", "click Btn_Register");
+            Harness.Until(() => Status == "User exists, try another name", what: Status);
         }
 
         [Fact]
@@ -126,8 +126,9 @@ namespace Tests
             Assert.False(Login.ins.Btn_Start_Shopping.interactable);
             h.Run("click Avatar_Casual");
             Assert.Equal("Avatar_Casual", AvatarDownloader.ins.Char_Name_Preview.text);
-            h.Run("click Download_Avatar", "wait 1");
-            Assert.Equal("Ready to use", AvatarDownloader.ins.downloadAvatar_Btn.GetComponentInChildren<Text>().text);
+            h.Run("click Download_Avatar");
+            Harness.Until(() => AvatarDownloader.ins.downloadAvatar_Btn.GetComponentInChildren<Text>().text == "Ready to use", what: "avatar download");
+            h.Run("wait 0.2");
             Assert.True(File.Exists(StoreDirectory.AvatarPath + "Avatar_Casual"));
             Assert.NotNull(AvatarDownloader.ins.loadedAvatar);
             h.Run("pick dropdown_Stores 2");
