@@ -64,7 +64,10 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable
+    public class InputField : TextInput { }
+
+    /// <summary>Stand-in only: the text field that InputField and TMP_InputField share.</summary>
+    public class TextInput : Selectable
     {
         public UnityEvent<string> onValueChanged = new UnityEvent<string>();
         public UnityEvent<string> onEndEdit = new UnityEvent<string>();

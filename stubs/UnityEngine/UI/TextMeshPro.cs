@@ -15,20 +15,7 @@ namespace TMPro
 
     public class TextMeshProUGUI : TMP_Text { }
 
-    public class TMP_InputField : Selectable
-    {
-        public UnityEvent<string> onValueChanged = new UnityEvent<string>();
-        public UnityEvent<string> onEndEdit = new UnityEvent<string>();
-        string m_Text = "";
-
-        public string text
-        {
-            get { return m_Text; }
-            set { value = value ?? ""; if (m_Text == value) return; m_Text = value; onValueChanged.Invoke(value); }
-        }
-
-        public void ActivateInputField() { if (IsActive() && IsInteractable()) Select(); }
-    }
+    public class TMP_InputField : TextInput { }
 
     public class TMP_Dropdown : Selectable
     {

@@ -29,20 +29,12 @@ namespace UnityEngine.EventSystems
         public static bool Type(GameObject go, string text)
         {
             if (go == null || !go.activeInHierarchy) return false;
-            InputField field = go.GetComponent<InputField>();
-            TMP_InputField tmp = go.GetComponent<TMP_InputField>();
+            TextInput field = go.GetComponent<TextInput>();
             if (field != null && field.IsActive() && field.IsInteractable())
             {
                 Current().SetSelectedGameObject(go);
                 field.text = text;
                 field.onEndEdit.Invoke(field.text);
-                return true;
-            }
-            if (tmp != null && tmp.IsActive() && tmp.IsInteractable())
-            {
-                Current().SetSelectedGameObject(go);
-                tmp.text = text;
-                tmp.onEndEdit.Invoke(tmp.text);
                 return true;
             }
             return false;
@@ -98,8 +90,7 @@ namespace UnityEngine.EventSystems
                 case Button _: return "Button";
                 case Toggle x: return "Toggle isOn=" + x.isOn;
                 case Slider x: return "Slider value=" + x.value;
-                case InputField x: return "InputField \"" + x.text + "\"";
-                case TMP_InputField x: return "InputField \"" + x.text + "\"";
+                case TextInput x: return "InputField \"" + x.text + "\"";
                 case Dropdown x: return "Dropdown value=" + x.value + " \"" + (x.value < x.options.Count ? x.options[x.value].text : "") + "\" of " + x.options.Count;
                 case EventSystem x: return "selected=" + (x.currentSelectedGameObject != null ? x.currentSelectedGameObject.name : "none")
                     + (TouchScreenKeyboard.visible ? " keyboard=open" + (TouchScreenKeyboard.hideInput ? " input hidden" : "") : "");
