@@ -23,7 +23,8 @@ namespace Player
             double last = 0;
             while (!quit)
             {
-                while (commands.Idle && !quit && lines.TryTake(out string line))
+                // One command a frame, so each sees what the frame before it did.
+                if (commands.Idle && lines.TryTake(out string line))
                     quit = !commands.Run(line);
                 if (commands.Idle && lines.IsCompleted && lines.Count == 0) break;
                 double now = clock.Elapsed.TotalSeconds;
