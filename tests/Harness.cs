@@ -38,7 +38,18 @@ namespace Tests
             if (scene != null) SceneManager.LoadSceneNow(scene);
         }
 
-        public static void Frame() { Engine.Step(1f / 60); Thread.Sleep(5); }
+        static readonly Stopwatch clock = Stopwatch.StartNew();
+        static double nextFrame;
+
+        /// <summary>One frame of 1/60 s, paced in real time as the Player runs (never faster), so a `wait` gives the
+        /// server at least as long as it has in the Player.</summary>
+        public static void Frame()
+        {
+            nextFrame = Math.Max(nextFrame + 1.0 / 60, clock.Elapsed.TotalSeconds);
+            int sleep = (int)((nextFrame - clock.Elapsed.TotalSeconds) * 1000);
+            if (sleep > 0) Thread.Sleep(sleep);
+            Engine.Step(1f / 60);
+        }
 
         /// <summary>Steps frames until the condition holds; fails after the time limit (real seconds).</summary>
         public static void Until(Func<bool> condition, float seconds = 15, string what = null)
