@@ -21,7 +21,11 @@ namespace Tests
         }
         static void LogIn(Harness h, string user, string pass) =>
             h.Run($"type Input_User {user}", $"type Input_Password {pass}", "click Btn_Login", "wait 0.5");
-        string Code(Harness h, string id) => JsonNode.Parse(File.ReadAllText(Path.Combine(h.ServerData, "db/codes.json")))[id]?.ToString();
+        string Code(Harness h, string id)
+        {
+            string codes = Path.Combine(h.ServerData, "db/codes.json");
+            return File.Exists(codes) ? JsonNode.Parse(File.ReadAllText(codes))[id]?.ToString() : null;
+        }
 
         [Fact]
         public void CustomerLogsInAndGetsTheStoreFrame()

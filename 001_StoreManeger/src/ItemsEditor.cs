@@ -155,8 +155,8 @@ public class ItemsEditor : MonoBehaviour
         }
 
         dropdownStores.RefreshShownValue(); // Refresh the dropdown display
-        // This selects index 0 at start. If there are no stores, the map is empty and only an
-        // error is logged.
+        // This selects the admin's own store at start (the super admin: index 0). If there are no
+        // stores, the map is empty and only an error is logged.
         HandleDropdownSelection(isNormalAdmin ? dropdownIndexToIdMap.FirstOrDefault(p => p.Value == Login.ins.AdminOwn).Key : 0); // Handle the initial selection
 
 

@@ -76,11 +76,7 @@ namespace StoreManeger
             tableData = JsonUtility.FromJson<StoresTable>(www.downloadHandler.text);
 
             yield return FetchItemsInfo();
-            string itemsInfo = File.Exists(ItemsInfoPath) ? File.ReadAllText(ItemsInfoPath) : "[]";
-            if (JSONComparer.ins == null)
-            {
-                gameObject.AddComponent<JSONComparer>();
-            }
+            string itemsInfo = File.Exists(ItemsInfoPath) ? File.ReadAllText(ItemsInfoPath) : null;
 
             foreach (StoreDetails store in tableData.rows)
             {
@@ -93,7 +89,7 @@ namespace StoreManeger
                 }
 
                 // The catalogue is merged into the store's items; when they can't be had, into the
-                // local copy, or into none.
+                // local copy, or into none. With no catalogue, the items are kept as they are.
                 string itemsFile = StoreDirectory.itemsJsonFileName + "-" + store.id + ".json";
                 string items = null;
                 yield return GetStoreFile(itemsFile, json => items = json);
@@ -101,7 +97,7 @@ namespace StoreManeger
                 {
                     items = File.Exists(StoreDirectory.LocalAssetsPath + itemsFile) ? File.ReadAllText(StoreDirectory.LocalAssetsPath + itemsFile) : "[]";
                 }
-                File.WriteAllText(StoreDirectory.LocalAssetsPath + itemsFile, JSONComparer.ins.UpdateSubJson(itemsInfo, items));
+                File.WriteAllText(StoreDirectory.LocalAssetsPath + itemsFile, itemsInfo == null ? items : JSONComparer.ins.UpdateSubJson(itemsInfo, items));
             }
 
             Fill_Stores_Dropdown();

@@ -339,6 +339,7 @@ namespace StoreManeger
             int savedQuality = PlayerPrefs.GetInt("QualityLevel", 1);
             QualitySettings.SetQualityLevel(savedQuality); // Sync profile with Quality Level
             // The scale is applied before the toggles below, whose SetQuality saves the current scale.
+            // With no saved scale, 1.0 is used.
             float savedScale = PlayerPrefs.GetFloat("RenderScale", 1.0f);
             UniversalRenderPipelineAsset urp = (UniversalRenderPipelineAsset)QualitySettings.renderPipeline;
             urp.renderScale = savedScale;
@@ -349,8 +350,6 @@ namespace StoreManeger
             toggleBalanced.isOn = savedQuality == QualitySettings.names.ToList().IndexOf("Balanced");
             toggleHighFidelity.isOn = savedQuality == QualitySettings.names.ToList().IndexOf("HighFidelity");
 
-            // With no saved scale, 1.0 is used. The saved value is applied to URP without the
-            // 0.5–2.0 clamp used by SetRenderScale.
             renderScaleSlider.value = savedScale;            
             txt_Render_Scale.text = savedScale.ToString("F1");
         }        

@@ -47,7 +47,7 @@ namespace UnityEngine
         internal object waitingOn;
         internal int readyFrame;
         internal float resumeAt;
-        internal bool done;
+        internal bool done, nested;
         internal readonly List<Coroutine> waiters = new List<Coroutine>();
     }
 
@@ -239,7 +239,8 @@ namespace UnityEngine
             map[src] = go;
             foreach (Component c in src.components.Where(x => !x.destroyed))
             {
-                var copy = (Component)c.CloneRaw();
+                // As Unity: the engine's own components keep all their state, a script only its serialized fields.
+                Component copy = c.GetType().Assembly == typeof(Object).Assembly ? (Component)c.CloneRaw() : Serialized(c);
                 copy.instanceId = new Object().instanceId;
                 if (copy is Transform t) { t.parentValue = null; t.children = new List<Transform>(); }
                 if (copy is MonoBehaviour b) { b.awoken = b.started = b.onEnableCalled = false; }
@@ -255,12 +256,21 @@ namespace UnityEngine
             }
             return go;
         }
+        static Component Serialized(Component src)
+        {
+            var copy = (Component)Activator.CreateInstance(src.GetType(), true);
+            if (src is Behaviour b) ((Behaviour)copy).enabledValue = b.enabledValue;
+            for (Type t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))) f.SetValue(copy, f.GetValue(src));
+            return copy;
+        }
         static readonly HashSet<Type> coreTypes = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(RectTransform) };
         static void RemapFields(object target, Dictionary<Object, Object> map)
         {
             for (Type t = target.GetType(); t != null && !coreTypes.Contains(t); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.FieldType.IsPrimitive && f.FieldType != typeof(string) && !f.IsInitOnly)
+                    if (!f.FieldType.IsPrimitive && f.FieldType != typeof(string))
                         f.SetValue(target, Remap(f.GetValue(target), map, 0));
         }
         static object Remap(object v, Dictionary<Object, Object> map, int depth)
@@ -285,9 +295,16 @@ namespace UnityEngine
                         foreach (object e in l) copy.Add(Remap(e, map, depth + 1));
                         return copy;
                     }
+                case IDictionary d when v.GetType().IsGenericType:
+                    {
+                        var copy = (IDictionary)Activator.CreateInstance(v.GetType());
+                        foreach (DictionaryEntry e in d) copy[Remap(e.Key, map, depth + 1)] = Remap(e.Value, map, depth + 1);
+                        return copy;
+                    }
             }
             Type vt = v.GetType();
-            if (vt.IsClass && vt.IsDefined(typeof(SerializableAttribute), false) && vt.Assembly != typeof(object).Assembly)
+            if (vt.IsGenericType && vt.GetGenericTypeDefinition() == typeof(HashSet<>)) return Activator.CreateInstance(vt, v);
+            if ((vt.IsClass && vt.IsDefined(typeof(SerializableAttribute), false) || vt.IsValueType && !vt.IsEnum && HoldsReferences(vt)) && vt.Assembly != typeof(object).Assembly)
             {
                 object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
                 foreach (FieldInfo f in vt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
@@ -295,6 +312,17 @@ namespace UnityEngine
                 return copy;
             }
             return v;
+        }
+
+        static readonly Dictionary<Type, bool> holdsReferences = new Dictionary<Type, bool>();
+        /// <summary>A struct whose fields (or their fields) hold references, which a copy must point at the copies.</summary>
+        static bool HoldsReferences(Type t)
+        {
+            if (t.IsPrimitive || t.IsEnum) return false;
+            if (!t.IsValueType) return true;
+            if (holdsReferences.TryGetValue(t, out bool r)) return r;
+            holdsReferences[t] = false;
+            return holdsReferences[t] = t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Any(f => HoldsReferences(f.FieldType));
         }
 
         // ---------- coroutines ----------
@@ -320,7 +348,7 @@ namespace UnityEngine
         {
             co.done = true;
             coroutines.Remove(co);
-            if (co.waitingOn is Coroutine inner && !inner.done && inner.owner == (object)co.owner) Finish(inner, false);
+            if (co.waitingOn is Coroutine inner && !inner.done && inner.nested) Finish(inner, false);
             foreach (Coroutine w in co.waiters.ToArray())
                 if (!w.done && resumeWaiters) Advance(w);
         }
@@ -344,6 +372,7 @@ namespace UnityEngine
                     case IEnumerator e:
                         Coroutine nested = StartCoroutine(co.owner, e, null);
                         if (nested == null || nested.done) continue;
+                        nested.nested = true;
                         co.waitingOn = nested; nested.waiters.Add(co); return;
                     case AsyncOperation op: co.waitingOn = op; return;
                     default: co.waitingOn = null; co.readyFrame = Time.frameCount + 1; return;
@@ -387,6 +416,13 @@ namespace UnityEngine
             float scaled = dt * Time.timeScale;
             Time.time += scaled;
             fixedAccumulator += scaled;
+            Time.deltaTime = scaled;
+            foreach (MonoBehaviour b in Running())
+                if (!b.started && Alive(b) && b.isActiveAndEnabled)
+                {
+                    b.started = true;
+                    if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e, "Start");
+                }
             while (fixedAccumulator >= Time.fixedDeltaTime)
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
@@ -396,12 +432,6 @@ namespace UnityEngine
                 FixedStepped?.Invoke();
             }
             Time.deltaTime = scaled;
-            foreach (MonoBehaviour b in Running())
-                if (!b.started && Alive(b) && b.isActiveAndEnabled)
-                {
-                    b.started = true;
-                    if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e, "Start");
-                }
             foreach (MonoBehaviour b in Running()) if (b.started && Alive(b) && b.isActiveAndEnabled) Call(b, "Update");
             RunCoroutines(false);
             foreach (MonoBehaviour b in Running()) if (b.started && Alive(b) && b.isActiveAndEnabled) Call(b, "LateUpdate");

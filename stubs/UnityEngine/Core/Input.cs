@@ -26,7 +26,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), release = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static readonly List<Touch> touchList = new List<Touch>();
 
@@ -35,9 +35,7 @@ namespace UnityEngine
             Engine.FrameEnded += () =>
             {
                 up.Clear();
-                foreach (KeyCode k in release) { held.Remove(k); up.Add(k); }
-                release.Clear();
-                foreach (KeyCode k in down) release.Add(k);
+                foreach (KeyCode k in down) { held.Remove(k); up.Add(k); }
                 down.Clear();
                 for (int i = touchList.Count - 1; i >= 0; i--)
                 {
@@ -46,6 +44,7 @@ namespace UnityEngine
                     else { t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; touchList[i] = t; }
                 }
             };
+            Engine.Resetting += () => { down.Clear(); held.Clear(); up.Clear(); axes.Clear(); touchList.Clear(); };
         }
 
         /// <summary>Stand-in: the key goes down for one frame (GetKeyDown and GetKey), up the next.</summary>
