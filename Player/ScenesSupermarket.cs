@@ -48,17 +48,18 @@ namespace Player
 
             // The cart panel: rows, the order note and the cover shown while sending.
             GameObject cartPanel = Panel(b, "Cart_Panel", false);
-            Under(b, cartPanel, "_Container", "Check_Out_btn", "Input_Note");
+            Under(b, cartPanel, "_Container");
+            b.Obj("Check_Out_btn", typeof(Button)).transform.SetParent(cartPanel.transform, false);
+            b.Obj("Input_Note", typeof(TMP_InputField)).transform.SetParent(cartPanel.transform, false);
             Buttons(b, cartPanel, "Check_Out_Order");
-            b.Obj("Check_Out_btn", typeof(Button));
-            b.Obj("Input_Note", typeof(TMP_InputField));
             GameObject cover = Panel(b, "Cart_Panel_Cover", false);
             cover.transform.SetParent(cartPanel.transform, false);
             SceneBuilder.Child(cover, "txt_Cover", typeof(Text));
             Under(b, cover, "Tick_Img", "Error_Img", "Load_Img");
             GameObject info = Panel(b, "Item_Info_Panel", false);
-            Under(b, info, "txt_Item_Name", "txt_Item_Price", "txt_Item_Desc", "Img_Item_Thumb", "Btn_Add_To_Cart");
-            b.Obj("Img_Item_Thumb", typeof(RawImage));
+            Under(b, info, "txt_Item_Name", "txt_Item_Price", "txt_Item_Desc");
+            b.Obj("Img_Item_Thumb", typeof(RawImage)).transform.SetParent(info.transform, false);
+            Under(b, info, "Btn_Add_To_Cart");
             Basket_Items basket = b.Script<Basket_Items>();
             basket.Cart_Item_Prefab = b.Prefab("Cart_Item", p =>
             {
@@ -89,15 +90,14 @@ namespace Player
             GameObject add = Panel(b, "Add_Items_Panel", false);
             GameObject addContainer = new GameObject("uiItemAddContainer", typeof(RectTransform));
             addContainer.transform.SetParent(add.transform, false);
-            Under(b, add, "Preview_Img2");
+            b.Obj("Preview_Img2", typeof(RawImage)).transform.SetParent(add.transform, false);
             Buttons(b, add, "Add_items_DropDown_Btn", "Update_admin_panel_items");
-            b.Obj("Preview_Img2", typeof(RawImage));
             GameObject change = Panel(b, "Change_Items_Panel", false);
             GameObject itemDropdown = b.Obj("Ch_Item_Dropdown", typeof(Image), typeof(Dropdown), typeof(ItemSearch));
             Dropdown(itemDropdown);
-            Under(b, change, "Ch_Item_Dropdown", "Ch_Type_Dropdown", "Preview_Img");
+            Under(b, change, "Ch_Item_Dropdown", "Ch_Type_Dropdown");
+            b.Obj("Preview_Img", typeof(RawImage)).transform.SetParent(change.transform, false);
             Buttons(b, change, "Preview_Item", "Apply_Item_Changes");
-            b.Obj("Preview_Img", typeof(RawImage));
             AdminItemUI adminUI = b.Script<AdminItemUI>();
             adminUI.Container = container;
             adminUI.Content_Rect = (RectTransform)container.transform;
@@ -236,8 +236,7 @@ namespace Player
             }
         }
 
-        /// <summary>Stand-in for the layout group over the admin elements: children side by side, 150 units apart, in
-        /// sibling order (DraggableElement compares their x).</summary>
+        // Stand-in for Unity's horizontal layout group: children 150 apart in sibling order (DraggableElement compares their x).
         class RowLayout : MonoBehaviour
         {
             void LateUpdate()

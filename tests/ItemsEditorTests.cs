@@ -157,8 +157,8 @@ namespace Tests
         public void ServerFailuresShowTheErrorAndUploadsReportTheirStatus()
         {
             using var h = Editor("admin2", "admin123");
-            h.Run(new[] { "click BtnAdd" }.Concat(required.Select(f => $"type {f} {(f == "inputCode" ? "A100" : "Again")}")).Append("click BtnAddNew").Append("wait 0.3").ToArray());
-            Assert.Equal("Error updating data, please try later", Status);
+            h.Run(new[] { "click BtnAdd" }.Concat(required.Select(f => $"type {f} {(f == "inputCode" ? "A100" : "Again")}")).Append("click BtnAddNew").ToArray());
+            Harness.Until(() => Status == "Error updating data, please try later", what: "error");
             Assert.True(ItemsEditor.ins.ImgError.activeSelf);
             Assert.False(ItemsEditor.ins.ImgTick.activeSelf);
             Assert.Equal("Coffee -Ex C", (string)Item(Server(h, "db/catalogue.json"), "A100")["nam"]);

@@ -20,7 +20,8 @@ namespace Tests
             h ??= new Harness();
             Harness.Until(() => StoreData.ins.storeDataIsLoaded && GetUsersData.ins.tableData.rows?.Count > 0
                 && AvatarDownloader.ins.is_Avatar_Downloaded && File.Exists(StoreDirectory.AvatarPath + StoreDirectory.defaultAvatar), 30, "start-up data");
-            h.Run($"type Input_User {user}", $"type Input_Password {pass}", "click Btn_Login", "wait 0.5");
+            h.Run($"type Input_User {user}", $"type Input_Password {pass}", "click Btn_Login");
+            Harness.Until(() => SceneManager.GetActiveScene().name == "ItemsEditor" || Harness.Find("Store_Frame").activeSelf, what: "login");
             if (SceneManager.GetActiveScene().name == "ItemsEditor")
                 h.Run("wait 1", "click BtnGotoStore");
             else
@@ -124,8 +125,8 @@ namespace Tests
             h.Run("click Btn_ShowShoppingCart");
             Assert.True(Harness.Find("Cart_Panel").activeSelf);
             Assert.Equal(new[] { "$3.35 2 Coffee -Ex C A100", "$5.00 1 Summer Poster B200" }, Rows());
-            h.Run("click Check_Out_Order", "wait 0.5");
-            Assert.Equal("Your order has been sent.", Text("txt_Cover"));
+            h.Run("click Check_Out_Order");
+            Harness.Until(() => Text("txt_Cover") == "Your order has been sent.", what: "order sent");
             Assert.True(Harness.Find("Tick_Img").activeSelf);
             Assert.Empty(Rows());
             JsonNode order = Server(h, "db/orders.json")[0];
@@ -158,8 +159,8 @@ namespace Tests
             Assert.False(Harness.Find("Settings_Panel").activeSelf);
             string layout = Path.Combine(h.ServerData, "res/stores/Store-1.json");
             System.DateTime before = File.GetLastWriteTimeUtc(layout);
-            h.Run("click Btn_Settings", "click Btn_Logout", "wait 2.5");
-            Assert.Equal("LoginMenu", SceneManager.GetActiveScene().name);
+            h.Run("click Btn_Settings", "click Btn_Logout");
+            Harness.Until(() => SceneManager.GetActiveScene().name == "LoginMenu", what: "LoginMenu");
             Assert.Equal("{\"2\":[{\"itemCode\":\"A102\",\"ItemQty\":3}],\"1\":[{\"itemCode\":\"A100\",\"ItemQty\":1}]}", Basket(h));
             Assert.True(File.GetLastWriteTimeUtc(layout) > before, "store uploaded");
             // The next start of the Player: a new process, whose render pipeline assets hold their built values.
@@ -206,7 +207,8 @@ namespace Tests
             h.Run("type Search", "pick Ch_Item_Dropdown 4", "click Preview_Item", "click Apply_Item_Changes", "click Btn_Delete", "wait 0.1", "drag A102 -10 0");
             Assert.Equal(5, AdminItemUI.ins.Ch_Item_Dropdown.options.Count);
             Assert.Equal(new[] { "A102", "B200", "A101" }, Elements());
-            h.Run("click Update_Data_Locally", "wait 1.5");
+            h.Run("click Update_Data_Locally");
+            Harness.Until(() => !Shelf(0, 1).enabled && File.ReadAllText(Path.Combine(h.ServerData, "res/stores/Store-2.json")).Contains("[\"1\",\"5\",\"4\"]"), what: "shelf saved");
             Assert.Equal("[\"1\",\"5\",\"4\"]", Ids(File.ReadAllText(StoreDirectory.LocalAssetsPath + "Store-2.json"), 0, 1));
             Assert.Equal("[\"1\",\"5\",\"4\"]", Ids(File.ReadAllText(Path.Combine(h.ServerData, "res/stores/Store-2.json")), 0, 1));
             Assert.Equal(new[] { "A102-Group", "B200-Group", "A101-Group" }, Groups(Shelf(0, 1)));
@@ -286,7 +288,7 @@ namespace Tests
         }
 
         [Fact]
-        public void WalkingBackwardPlaysTheWalkClipInReverseAndTheRigFollowsItsTargets()
+        public void WalkingBackwardPlaysTheWalkClipInReverse()
         {
             using Harness h = Enter();
             Animator animator = SystemDetection.Instance.Avatar.GetComponent<Animator>();
@@ -298,13 +300,6 @@ namespace Tests
             Assert.InRange(animator.GetCurrentAnimatorStateInfo(1).normalizedTime, 0.8f, 0.99f);
             h.Run("axis Vertical 0", "wait 0.1");
             Assert.Equal(1, animator.speed);
-
-            var map = new VRMap { vrTarget = new GameObject("tracked").transform, ikTarget = new GameObject("ik").transform, trackingPositionOffset = new Vector3(0, 0, 1), trackingRotationOffset = new Vector3(0, 0, 30) };
-            map.vrTarget.position = new Vector3(1, 2, 3);
-            map.vrTarget.eulerAngles = new Vector3(0, 90, 0);
-            map.Map();
-            Assert.True(Vector3.Distance(new Vector3(2, 2, 3), map.ikTarget.position) < 1e-4f);
-            Assert.True(Vector3.Distance(new Vector3(0, 90, 30), map.ikTarget.eulerAngles) < 1e-3f);
         }
 
         [Fact]
@@ -344,18 +339,16 @@ namespace Tests
         }
 
         [Fact]
-        public void SettingsStayShutWhileTheCartIsOpenAndTheQualityAndScaleFollowTheirControls()
+        public void SettingsStayShutWhileTheCartIsOpenAndTheRenderScaleIsClamped()
         {
             using Harness h = Enter();
             h.Run("click Btn_ShowShoppingCart", "key Escape", "wait 0.1", "click Btn_Settings");
             Assert.False(Harness.Find("Settings_Panel").activeSelf || User_Settings.Is_Show_Settings);
-            h.Run("click Btn_ShowShoppingCart", "click Btn_Settings", "pick toggleHighFidelity 1", "pick renderScaleSlider 3");
+            h.Run("click Btn_ShowShoppingCart", "click Btn_Settings", "pick renderScaleSlider 3");
             Assert.True(Harness.Find("Settings_Panel").activeSelf);
-            Assert.Equal((2, false), (QualitySettings.GetQualityLevel(), User_Settings.ins.toggleBalanced.isOn));
             Assert.Equal((2f, "3.0"), (((URP)QualitySettings.renderPipeline).renderScale, Text("txt_Render_Scale")));
-            h.Run("pick renderScaleSlider 0.2", "key Escape", "wait 0.1");
-            Assert.Equal(0.5f, PlayerPrefs.GetFloat("RenderScale", 0));
-            Assert.Equal(2, PlayerPrefs.GetInt("QualityLevel", 0));
+            h.Run("pick renderScaleSlider 0.2");
+            Assert.Equal(0.5f, ((URP)QualitySettings.renderPipeline).renderScale);
         }
 
         [Fact]

@@ -53,9 +53,8 @@ namespace Tests
         {
             using var h = Loaded();
             var logs = Logs();
-            h.Run("add SQL_Test", "add ServerTest", "wait 1");
-            Assert.Contains(logs, l => l.StartsWith("Order sent successfully! Server response: "));
-            Assert.Contains(logs, l => l == "Form upload complete!");
+            h.Run("add SQL_Test", "add ServerTest");
+            Harness.Until(() => logs.Any(l => l.StartsWith("Order sent successfully! Server response: ")) && logs.Contains("Form upload complete!"), what: "answers");
             var orders = JsonNode.Parse(File.ReadAllText(Path.Combine(h.ServerData, "db/orders.json"))).ToJsonString();
             Assert.Contains("Coffee -Ex C", orders);
             Assert.Equal(File.ReadAllText(StoreDirectory.LocalAssetsPath + "Store-1.json"), File.ReadAllText(Path.Combine(h.ServerData, "api/store/TestingStoreFile")));
@@ -67,9 +66,8 @@ namespace Tests
             using var h = Loaded(server: false);
             var logs = Logs();
             File.WriteAllText(StoreDirectory.LocalAssetsPath + "Store-1.json", "{\"boards\":[]}");
-            h.Run("add SQL_Test", "add ServerTest", "wait 1");
-            Assert.Contains(logs, l => l.StartsWith("Error sending order: "));
-            Assert.Contains(logs, l => l.StartsWith("Cannot connect to destination host"));
+            h.Run("add SQL_Test", "add ServerTest");
+            Harness.Until(() => logs.Any(l => l.StartsWith("Error sending order: ")) && logs.Any(l => l.StartsWith("Cannot connect to destination host")), what: "errors");
         }
 
         [Fact]

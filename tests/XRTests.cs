@@ -126,6 +126,7 @@ namespace Tests
             Assert.False(Harness.Find("Teleport_Interactor").activeSelf);
             Assert.Equal(T("Ray_Interactor").position, Held.transform.position);
             h.Run("release Teleport", "wait 0.2", "release Select", "wait 0.1", "press Teleport");
+            Assert.Null(Held); // the release over the shelf made no second copy
             Assert.False(Harness.Find("Ray_Interactor").activeSelf);
             Assert.True(Harness.Find("Teleport_Interactor").activeSelf);
         }

@@ -60,8 +60,6 @@ public class Basket_Items : MonoBehaviour
     /// </summary>
     public void Add_To_Cart()
     {
-        if (string.IsNullOrEmpty(_Cart_Item_Name) || !StoreData.itemsNameDictionary.ContainsKey(_Cart_Item_Name))
-            return;
         Add_Row(StoreData.itemsNameDictionary[_Cart_Item_Name], 1);
         Check_Out_btn.interactable = true;
         Item_Info_Panel.SetActive(false);

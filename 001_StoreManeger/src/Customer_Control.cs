@@ -49,13 +49,13 @@ public class Customer_Control : MonoBehaviour
     }
 
     /// <summary>
-    /// Called on the select press and release; only a ray on a shelf section does something, so
-    /// the press and release that grab the copy leave it alone.
+    /// Called on the select press and release; only a ray that holds nothing and points at a shelf
+    /// section does something, so the press that grabs the copy and its release leave it alone.
     /// </summary>
     public void VR_Select_Item()
     {
         var rayInteractor = XR_References.instance.rayInteractor_right;
-        if (!rayInteractor.TryGetCurrent3DRaycastHit(out RaycastHit raycastHit))
+        if (rayInteractor.hasSelection || !rayInteractor.TryGetCurrent3DRaycastHit(out RaycastHit raycastHit))
             return;
         Item item = Show_Item(raycastHit.collider);
         if (item == null)

@@ -57,9 +57,6 @@ namespace StoreServer
             app.MapPost(P + "InsertOrder.php", async (HttpRequest req) =>
             {
                 IFormCollection form = await req.ReadFormAsync();
-                JsonNode items;
-                try { items = JsonNode.Parse(form["order_items"].ToString()) as JsonArray; } catch (Exception) { items = null; }
-                if (items == null) return Results.Text("order_items is not a JSON array", statusCode: 400);
                 lock (data.Gate)
                 {
                     JsonArray orders = data.Read("db/orders.json", "[]").AsArray();
@@ -67,7 +64,7 @@ namespace StoreServer
                     orders.Add(new JsonObject
                     {
                         ["id"] = id, ["user_id"] = int.Parse(form["user_id"]), ["store_id"] = int.Parse(form["store_id"]),
-                        ["order_items"] = items, ["note"] = form["note"].ToString(), ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")
+                        ["order_items"] = JsonNode.Parse(form["order_items"].ToString()), ["note"] = form["note"].ToString(), ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")
                     });
                     data.Write("db/orders.json", orders);
                     return Results.Text(id.ToString());
@@ -107,7 +104,6 @@ namespace StoreServer
             {
                 IFormCollection form = await req.ReadFormAsync();
                 string name = Path.GetFileName(form["fileName"].ToString());
-                try { JsonNode.Parse(form["jsonData"].ToString()); } catch (Exception) { return Results.Text("jsonData is not JSON", statusCode: 400); }
                 if (name == "") return Results.Text("No fileName", statusCode: 400);
                 lock (data.Gate) File.WriteAllText(data.PathOf("res/stores/" + name), form["jsonData"]);
                 return Results.Text($"Saved {name} ({form["jsonData"].ToString().Length} chars) from user {form["userId"]}");
@@ -149,7 +145,7 @@ namespace StoreServer
             IFormFile file = form.Files["file"];
             if (file == null) return Results.Text("No file", statusCode: 400);
             string dir = Path.GetFullPath(data.PathOf("res/" + (folder ?? form["path"].ToString())));
-            if (!dir.StartsWith(data.PathOf("res"))) return Results.Text("Bad path", statusCode: 400);
+            if (!dir.StartsWith(data.PathOf("res") + Path.DirectorySeparatorChar)) return Results.Text("Bad path", statusCode: 400);
             Directory.CreateDirectory(dir);
             string target = Path.Combine(dir, Path.GetFileName(file.FileName));
             using (FileStream stream = File.Create(target)) await file.CopyToAsync(stream);

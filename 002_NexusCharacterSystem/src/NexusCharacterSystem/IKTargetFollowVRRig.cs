@@ -16,9 +16,6 @@ namespace NexusCharacterSystem
 
         private void LateUpdate()
         {
-            if (head.vrTarget == null)
-                return;
-
             // The offset is taken in the body's turn, so "behind the head" stays behind it.
             Quaternion bodyTurn = Quaternion.Euler(0, head.vrTarget.eulerAngles.y, 0);
             transform.rotation = bodyTurn;

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 
@@ -11,7 +10,6 @@ namespace UnityEngine
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -20,13 +18,6 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
     public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> p; public WaitUntil(Func<bool> predicate) { p = predicate; } public override bool keepWaiting => !p(); }
-    public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> p; public WaitWhile(Func<bool> predicate) { p = predicate; } public override bool keepWaiting => p(); }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
-    }
 
     public class AsyncOperation : YieldInstruction
     {
@@ -34,7 +25,6 @@ namespace UnityEngine
         public virtual bool isDone => done;
         public virtual float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Complete() { done = true; progress = 1; completed?.Invoke(this); }
     }
@@ -43,7 +33,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal object waitingOn;
         internal int readyFrame;
         internal float resumeAt;
@@ -53,17 +42,10 @@ namespace UnityEngine
 
     public static class Time
     {
-        static readonly Stopwatch clock = Stopwatch.StartNew();
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static float fixedTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; internal set; }
-        public static float timeSinceLevelLoad => time - Engine.levelLoadTime;
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
+        internal const float fixedDeltaTime = 0.02f;
+        internal static int frameCount;
     }
 
     /// <summary>The stand-in's frame loop: the Player and the tests step it.</summary>
@@ -72,11 +54,10 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(Object obj, float at)> pendingDestroy = new List<(Object, float)>();
+        static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static List<MonoBehaviour> deferred;
         static float fixedAccumulator;
-        internal static float levelLoadTime;
         internal static Action pendingSceneLoad;
 
         /// <summary>Raised after each fixed step's FixedUpdate (physics triggers).</summary>
@@ -138,7 +119,7 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
         }
         /// <summary>Calls the message on every enabled behaviour of the object that has it.</summary>
-        public static void SendMessageTo(GameObject go, string name, object arg)
+        internal static void SendMessageTo(GameObject go, string name, object arg)
         {
             foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().ToArray())
                 if (Alive(b) && b.enabled) Call(b, name, arg);
@@ -174,10 +155,9 @@ namespace UnityEngine
         }
 
         // ---------- destroy ----------
-        internal static void Destroy(Object obj, float t)
+        internal static void Destroy(Object obj)
         {
-            if (!Alive(obj)) return;
-            pendingDestroy.Add((obj, Time.time + t));
+            if (Alive(obj)) pendingDestroy.Add(obj);
         }
         internal static void DestroyNow(Object obj)
         {
@@ -203,7 +183,7 @@ namespace UnityEngine
         }
 
         // ---------- instantiate ----------
-        internal static Object Instantiate(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        internal static Object Instantiate(Object original, Transform parent, Vector3? pos, Quaternion? rot)
         {
             if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             if (!(original is GameObject) && !(original is Component))
@@ -220,7 +200,6 @@ namespace UnityEngine
             foreach (Component c in map.Values.OfType<Component>()) RemapFields(c, map);
             Transform rt = root.transform;
             if (pos.HasValue) { rt.SetParent(parent, false); rt.position = pos.Value; rt.rotation = rot.Value; }
-            else if (parent != null && worldStays) { rt.position = src.transform.position; rt.rotation = src.transform.rotation; rt.SetParent(parent, true); }
             else rt.SetParent(parent, false);
             var added = root.Descendants(true).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
             behaviours.AddRange(added);
@@ -262,7 +241,7 @@ namespace UnityEngine
             if (src is Behaviour b) ((Behaviour)copy).enabledValue = b.enabledValue;
             for (Type t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))) f.SetValue(copy, f.GetValue(src));
+                    if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))) f.SetValue(copy, f.GetValue(src));
             return copy;
         }
         static readonly HashSet<Type> coreTypes = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(RectTransform) };
@@ -326,7 +305,7 @@ namespace UnityEngine
         }
 
         // ---------- coroutines ----------
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (!owner.go.activeInHierarchy)
@@ -334,7 +313,7 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, routine = routine, methodName = name };
+            var co = new Coroutine { owner = owner, routine = routine };
             coroutines.Add(co);
             Advance(co);
             return co;
@@ -343,7 +322,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in coroutines.Where(c => c.owner == (object)owner && !c.done && which(c)).ToArray()) Finish(c, false);
         }
-        internal static bool HasCoroutine(MonoBehaviour owner, string name) => coroutines.Any(c => c.owner == (object)owner && !c.done && c.methodName == name);
         static void Finish(Coroutine co, bool resumeWaiters)
         {
             co.done = true;
@@ -370,7 +348,7 @@ namespace UnityEngine
                     case CustomYieldInstruction c: if (!c.keepWaiting) continue; co.waitingOn = c; return;
                     case Coroutine c: if (c.done) continue; co.waitingOn = c; c.waiters.Add(co); return;
                     case IEnumerator e:
-                        Coroutine nested = StartCoroutine(co.owner, e, null);
+                        Coroutine nested = StartCoroutine(co.owner, e);
                         if (nested == null || nested.done) continue;
                         nested.nested = true;
                         co.waitingOn = nested; nested.waiters.Add(co); return;
@@ -411,34 +389,29 @@ namespace UnityEngine
         public static void Step(float dt)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = dt;
-            Time.unscaledTime += dt;
-            float scaled = dt * Time.timeScale;
-            Time.time += scaled;
-            fixedAccumulator += scaled;
-            Time.deltaTime = scaled;
+            Time.time += dt;
+            fixedAccumulator += dt;
+            Time.deltaTime = dt;
             foreach (MonoBehaviour b in Running())
                 if (!b.started && Alive(b) && b.isActiveAndEnabled)
                 {
                     b.started = true;
-                    if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e, "Start");
+                    if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e);
                 }
             while (fixedAccumulator >= Time.fixedDeltaTime)
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
-                Time.fixedTime += Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 foreach (MonoBehaviour b in Running()) if (b.started && Alive(b)) Call(b, "FixedUpdate");
                 FixedStepped?.Invoke();
             }
-            Time.deltaTime = scaled;
+            Time.deltaTime = dt;
             foreach (MonoBehaviour b in Running()) if (b.started && Alive(b) && b.isActiveAndEnabled) Call(b, "Update");
             RunCoroutines(false);
             foreach (MonoBehaviour b in Running()) if (b.started && Alive(b) && b.isActiveAndEnabled) Call(b, "LateUpdate");
             RunCoroutines(true);
-            foreach (var d in pendingDestroy.ToArray())
-                if (d.at <= Time.time) { pendingDestroy.Remove(d); DestroyNow(d.obj); }
-            if (pendingSceneLoad != null) { Action load = pendingSceneLoad; pendingSceneLoad = null; load(); levelLoadTime = Time.time; }
+            foreach (Object d in pendingDestroy.ToArray()) { pendingDestroy.Remove(d); DestroyNow(d); }
+            if (pendingSceneLoad != null) { Action load = pendingSceneLoad; pendingSceneLoad = null; load(); }
             FrameEnded?.Invoke();
         }
     }

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Input (legacy input manager): holds what the Player's typed commands set for the frame.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,20 +13,16 @@ namespace UnityEngine
         RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
         Mouse0 = 323, Mouse1, Mouse2
     }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
     public struct Touch
     {
         public int fingerId;
-        public Vector2 position, deltaPosition;
-        public TouchPhase phase;
-        public int tapCount;
     }
 
     public static class Input
     {
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        /// <summary>No typed command makes a touch, so the list stays empty.</summary>
         static readonly List<Touch> touchList = new List<Touch>();
 
         static Input()
@@ -37,14 +32,8 @@ namespace UnityEngine
                 up.Clear();
                 foreach (KeyCode k in down) { held.Remove(k); up.Add(k); }
                 down.Clear();
-                for (int i = touchList.Count - 1; i >= 0; i--)
-                {
-                    Touch t = touchList[i];
-                    if (t.phase == TouchPhase.Ended) touchList.RemoveAt(i);
-                    else { t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; touchList[i] = t; }
-                }
             };
-            Engine.Resetting += () => { down.Clear(); held.Clear(); up.Clear(); axes.Clear(); touchList.Clear(); };
+            Engine.Resetting += () => { down.Clear(); held.Clear(); up.Clear(); axes.Clear(); };
         }
 
         /// <summary>Stand-in: the key goes down for one frame (GetKeyDown and GetKey), up the next.</summary>
@@ -53,23 +42,15 @@ namespace UnityEngine
         public static void SetMouse(int button, Vector3 position) { mousePosition = position; SetKey(KeyCode.Mouse0 + button); }
         /// <summary>Stand-in: the axis keeps this value until set again.</summary>
         public static void SetAxis(string name, float value) => axes[name] = value;
-        /// <summary>Stand-in: a touch for this frame (Began, Moved or Ended).</summary>
-        public static void SetTouch(Touch touch) { touchList.RemoveAll(t => t.fingerId == touch.fingerId); touchList.Add(touch); }
 
         public static Vector3 mousePosition { get; private set; }
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => Math.Sign(GetAxis(axisName));
         public static int touchCount => touchList.Count;
         public static Touch GetTouch(int index) => touchList[index];
-        public static Touch[] touches => touchList.ToArray();
-        public static bool touchSupported => Application.isMobilePlatform;
     }
 }

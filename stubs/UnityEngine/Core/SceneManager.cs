@@ -6,21 +6,15 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-        public bool isLoaded => true;
-        public bool IsValid() => name != null;
     }
 
     public static class SceneManager
     {
         static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         static Scene active;
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         /// <summary>Stand-in: the Player registers each scene by name with the code that builds it.</summary>
         public static void RegisterScene(string name, Action build)
@@ -29,7 +23,6 @@ namespace UnityEngine.SceneManagement
             scenes.Add((name, build));
         }
         public static Scene GetActiveScene() => active;
-        public static int sceneCountInBuildSettings => scenes.Count;
 
         static int IndexOf(string name)
         {
@@ -42,12 +35,10 @@ namespace UnityEngine.SceneManagement
         {
             int i = IndexOf(name);
             foreach (GameObject g in Engine.SceneObjects().Where(g => g.transform.parent == null && !g.dontDestroy).ToArray()) Engine.DestroyNow(g);
-            active = new Scene { name = name, buildIndex = i };
+            active = new Scene { name = name };
             Engine.Build(scenes[i].build);
-            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
         }
         public static void LoadScene(string sceneName) { IndexOf(sceneName); Engine.pendingSceneLoad = () => LoadSceneNow(sceneName); }
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(scenes[sceneBuildIndex].name);
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             IndexOf(sceneName);
@@ -57,7 +48,6 @@ namespace UnityEngine.SceneManagement
             host.StartCoroutine(host.Load(op, sceneName));
             return op;
         }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(scenes[sceneBuildIndex].name);
 
         sealed class SceneLoader : MonoBehaviour
         {

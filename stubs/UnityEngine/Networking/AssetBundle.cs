@@ -88,22 +88,10 @@ namespace UnityEngine
                 return;
             }
             Component c = go.GetComponent(type) ?? go.AddComponent(type);
-            var materials = c.GetType().GetProperty("sharedMaterials");
-            if (parts.Length < 2 || materials == null)
+            if (parts.Length < 2 || !(c is Renderer renderer))
                 return;
-            // Material and Shader are found by name so this part does not depend on how they are written.
-            Type materialType = materials.PropertyType.GetElementType();
-            Type shaderType = typeof(Component).Assembly.GetType("UnityEngine.Shader");
-            object shader = shaderType.GetMethod("Find", new[] { typeof(string) }).Invoke(null, new object[] { "Universal Render Pipeline/Lit" });
-            string[] names = parts[1].Split(',', StringSplitOptions.RemoveEmptyEntries);
-            var array = Array.CreateInstance(materialType, names.Length);
-            for (int i = 0; i < names.Length; i++)
-            {
-                var material = (Object)materialType.GetConstructor(new[] { shaderType }).Invoke(new[] { shader });
-                material.name = names[i];
-                array.SetValue(material, i);
-            }
-            materials.SetValue(c, array);
+            Shader shader = Shader.Find("Universal Render Pipeline/Lit");
+            renderer.sharedMaterials = parts[1].Split(',', StringSplitOptions.RemoveEmptyEntries).Select(n => new Material(shader) { name = n }).ToArray();
         }
 
         public string[] GetAllAssetNames() => assetNames.ToArray();

@@ -6,7 +6,7 @@ namespace UnityEngine.Networking
     public class UploadHandler
     {
         public byte[] data { get; protected set; }
-        public string contentType { get; set; }
+        internal string contentType { get; set; }
     }
 
     public sealed class UploadHandlerRaw : UploadHandler
@@ -33,7 +33,7 @@ namespace UnityEngine.Networking
     {
         Texture2D loaded;
 
-        public Texture2D texture
+        internal Texture2D texture
         {
             get
             {

@@ -20,14 +20,12 @@ namespace UnityEngine
             DateParseHandling = DateParseHandling.None,
         };
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null)
                 return "";
             var text = new StringWriter(CultureInfo.InvariantCulture);
-            using (var writer = new JsonTextWriter(text) { Formatting = prettyPrint ? Formatting.Indented : Formatting.None, Indentation = 4 })
+            using (var writer = new JsonTextWriter(text) { Formatting = Formatting.None })
                 JsonSerializer.Create(settings).Serialize(writer, obj);
             return text.ToString();
         }

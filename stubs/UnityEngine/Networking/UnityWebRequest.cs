@@ -21,13 +21,12 @@ namespace UnityEngine.Networking
         volatile bool done;
         internal long sent, toSend, received, toReceive;
 
-        public string url { get; set; }
+        readonly string url;
         public string method { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         public bool isDone => done;
         public float uploadProgress => done ? 1f : toSend > 0 ? (float)sent / toSend : 0f;
         public float downloadProgress => done ? 1f : toReceive > 0 ? (float)received / toReceive : 0f;
@@ -98,7 +97,7 @@ namespace UnityEngine.Networking
                         message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
                     }
                 using var response = await client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, cancel.Token);
-                responseCode = (long)response.StatusCode;
+                long responseCode = (long)response.StatusCode;
                 toReceive = response.Content.Headers.ContentLength ?? 0;
                 var data = new MemoryStream();
                 using (var stream = await response.Content.ReadAsStreamAsync(cancel.Token))
@@ -164,11 +163,11 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; }
+        readonly UnityWebRequest webRequest;
         public override bool isDone => webRequest.isDone;
         public override float progress => webRequest.downloadProgress;
 
-        public UnityWebRequestAsyncOperation(UnityWebRequest request)
+        internal UnityWebRequestAsyncOperation(UnityWebRequest request)
         {
             webRequest = request;
             Engine.FrameEnded += RaiseWhenDone;

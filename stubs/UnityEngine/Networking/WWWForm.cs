@@ -19,18 +19,18 @@ namespace UnityEngine
         public void AddField(string fieldName, string value) => sections.Add(new MultipartFormDataSection(fieldName, value));
         public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
 
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         {
             binary = true;
-            sections.Add(new MultipartFormFileSection(fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
+            sections.Add(new MultipartFormFileSection(fieldName, contents, fileName, mimeType));
         }
 
-        public Dictionary<string, string> headers => new Dictionary<string, string>
+        internal Dictionary<string, string> headers => new Dictionary<string, string>
         {
             ["Content-Type"] = binary ? "multipart/form-data; boundary=" + boundary : "application/x-www-form-urlencoded"
         };
 
-        public byte[] data => binary ? Multipart.Encode(sections, boundary)
+        internal byte[] data => binary ? Multipart.Encode(sections, boundary)
             : Encoding.UTF8.GetBytes(string.Join("&", sections.Select(s =>
                 WebUtility.UrlEncode(s.sectionName) + "=" + WebUtility.UrlEncode(Encoding.UTF8.GetString(s.sectionData)))));
     }

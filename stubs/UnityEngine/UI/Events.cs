@@ -15,7 +15,6 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() { m_Calls.Clear(); }
 
         protected void AddCall(Delegate call) { if (call != null) m_Calls.Add(call); }
-        protected void RemoveCall(Delegate call) { m_Calls.RemoveAll(c => c.Equals(call)); }
         // A copy, so listeners added or removed while invoking count from the next Invoke.
         protected Delegate[] Calls() { return m_Calls.ToArray(); }
     }
@@ -24,7 +23,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
         public void Invoke() { foreach (UnityAction call in Calls()) call(); }
     }
 
@@ -32,7 +30,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in Calls()) call(arg0); }
     }
 }

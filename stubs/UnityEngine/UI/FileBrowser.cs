@@ -1,71 +1,51 @@
 // Stand-in for the asset-store SimpleFileBrowser: a small dialog object "FileBrowser" with a path field "FileBrowser_Path" and buttons "FileBrowser_Select" and "FileBrowser_Cancel".
 using System;
-using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace SimpleFileBrowser
 {
+    /// <summary>Picks one existing file matching the filters, typed into the path field (relative to the working folder).</summary>
     public class FileBrowser : MonoBehaviour
     {
-        public enum PickMode { Files = 0, Folders = 1, FilesAndFolders = 2 }
+        public enum PickMode { Files = 0 }
         public delegate void OnSuccess(string[] paths);
         public delegate void OnCancel();
 
         public class Filter
         {
-            public readonly string name;
-            public readonly HashSet<string> extensions;
+            readonly string[] extensions;
 
-            public Filter(string name, params string[] extensions)
-            {
-                this.name = name;
-                this.extensions = new HashSet<string>(extensions, StringComparer.OrdinalIgnoreCase);
-            }
+            public Filter(string name, params string[] extensions) { this.extensions = extensions; }
 
-            public bool Matches(string path)
-            {
-                foreach (string extension in extensions)
-                    if (path.EndsWith(extension, StringComparison.OrdinalIgnoreCase)) return true;
-                return false;
-            }
+            internal bool Matches(string path) => Array.Exists(extensions, e => path.EndsWith(e, StringComparison.OrdinalIgnoreCase));
         }
 
         static FileBrowser instance;
-        static bool showAllFiles = true;
         static Filter[] filters = new Filter[0];
 
         Text titleText, submitText;
         InputField pathField;
         OnSuccess onSuccess;
         OnCancel onCancel;
-        PickMode pickMode;
-        bool allowMultiSelection;
-        string folder;
 
-        public static void SetFilters(bool showAllFilesFilter, params Filter[] filters)
-        {
-            showAllFiles = showAllFilesFilter;
-            FileBrowser.filters = filters ?? new Filter[0];
-        }
+        /// <summary>The game always passes false (its filter only).</summary>
+        public static void SetFilters(bool showAllFilesFilter, params Filter[] filters) => FileBrowser.filters = filters;
 
-        // Opens the dialog; false if one is already open. The path field starts at initialPath (the working
-        // folder if none) plus initialFilename; a relative typed path is taken from that folder.
-        public static bool ShowLoadDialog(OnSuccess onSuccess, OnCancel onCancel, PickMode pickMode = PickMode.Files, bool allowMultiSelection = false,
-            string initialPath = null, string initialFilename = null, string title = "Load", string loadButtonText = "Select")
+        // Opens the dialog; false if one is already open. The game picks single files with no initial path or name,
+        // so the path field starts at the working folder.
+        public static bool ShowLoadDialog(OnSuccess onSuccess, OnCancel onCancel, PickMode pickMode, bool allowMultiSelection,
+            string initialPath, string initialFilename, string title, string loadButtonText)
         {
             if (instance != null && instance.gameObject.activeSelf) return false;
             if (instance == null) instance = Build();
             FileBrowser fb = instance;
             fb.onSuccess = onSuccess;
             fb.onCancel = onCancel;
-            fb.pickMode = pickMode;
-            fb.allowMultiSelection = allowMultiSelection;
-            fb.folder = string.IsNullOrEmpty(initialPath) ? Directory.GetCurrentDirectory() : initialPath;
             fb.titleText.text = title;
             fb.submitText.text = loadButtonText;
-            fb.pathField.text = Path.Combine(fb.folder, initialFilename ?? "");
+            fb.pathField.text = Directory.GetCurrentDirectory();
             fb.gameObject.SetActive(true);
             return true;
         }
@@ -93,35 +73,19 @@ namespace SimpleFileBrowser
             return go;
         }
 
-        // Several paths are typed quoted ("a" "b"). The dialog stays open while a path cannot be picked.
+        // The dialog stays open while the path is not an existing file matching a filter.
         void Submit()
         {
-            string typed = pathField.text.Trim();
-            var paths = new List<string>();
-            string[] parts = typed.Contains("\"") ? typed.Split('"') : new[] { typed };
-            for (int i = 0; i < parts.Length; i++)
-            {
-                if ((parts.Length > 1 && i % 2 == 0) || parts[i].Trim() == "") continue;
-                string path = Path.GetFullPath(Path.Combine(folder, parts[i].Trim()));
-                if (!CanPick(path)) { Debug.LogWarning("FileBrowser: cannot pick " + path); return; }
-                paths.Add(path);
-            }
-            if (paths.Count == 0 || (paths.Count > 1 && !allowMultiSelection)) return;
+            string path = Path.GetFullPath(pathField.text.Trim());
+            if (!File.Exists(path) || !Array.Exists(filters, f => f.Matches(path))) { Debug.LogWarning("FileBrowser: cannot pick " + path); return; }
             gameObject.SetActive(false);
-            if (onSuccess != null) onSuccess(paths.ToArray());
+            if (onSuccess != null) onSuccess(new[] { path });
         }
 
         void Cancel()
         {
             gameObject.SetActive(false);
             if (onCancel != null) onCancel();
-        }
-
-        bool CanPick(string path)
-        {
-            if (Directory.Exists(path)) return pickMode != PickMode.Files;
-            if (!File.Exists(path) || pickMode == PickMode.Folders) return false;
-            return showAllFiles || filters.Length == 0 || Array.Exists(filters, f => f.Matches(path));
         }
     }
 }

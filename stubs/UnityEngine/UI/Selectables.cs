@@ -10,7 +10,7 @@ namespace UnityEngine.UI
     {
         public Graphic targetGraphic;
         public bool interactable { get; set; } = true;
-        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
+        public Image image { get { return targetGraphic as Image; } }
 
         // As in Unity, a control without a target graphic takes the one on its own object.
         protected virtual void Awake() { if (targetGraphic == null) targetGraphic = GetComponent<Graphic>(); }
@@ -82,48 +82,64 @@ namespace UnityEngine.UI
         public void ActivateInputField() { if (IsActive() && IsInteractable()) Select(); }
     }
 
-    public class Dropdown : Selectable
+    /// <summary>Stand-in only: an option's text, which Dropdown.OptionData and TMP_Dropdown.OptionData share.</summary>
+    [Serializable]
+    public class DropdownOption
     {
-        [Serializable]
-        public class OptionData
-        {
-            public string text;
-            public OptionData() { }
-            public OptionData(string text) { this.text = text; }
-        }
+        public string text;
+    }
 
-        public Text captionText;
+    /// <summary>Stand-in only: the chosen option that Dropdown and TMP_Dropdown share (UIDriver picks and shows it).</summary>
+    public abstract class DropdownBase : Selectable
+    {
         public UnityEvent<int> onValueChanged = new UnityEvent<int>();
-        List<OptionData> m_Options = new List<OptionData>();
-        int m_Value;
+        private protected int m_Value;
 
-        public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
+        internal abstract IReadOnlyList<DropdownOption> Items { get; }
 
         public int value
         {
             get { return m_Value; }
             set
             {
-                if (value == m_Value || m_Options.Count == 0) return;
-                m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
+                if (value == m_Value || Items.Count == 0) return;
+                m_Value = Mathf.Clamp(value, 0, Items.Count - 1);
                 RefreshShownValue();
                 onValueChanged.Invoke(m_Value);
             }
         }
 
+        /// <summary>The text of the chosen option (the last one if the list shrank), or empty.</summary>
+        internal string Shown => Items.Count > 0 ? Items[Mathf.Clamp(m_Value, 0, Items.Count - 1)].text : "";
+
+        public virtual void RefreshShownValue() { }
+    }
+
+    /// <summary>Stand-in only: the option list of Dropdown and TMP_Dropdown, holding each control's own OptionData.</summary>
+    public abstract class DropdownBase<TOption> : DropdownBase where TOption : DropdownOption, new()
+    {
+        readonly List<TOption> m_Options = new List<TOption>();
+
+        public List<TOption> options => m_Options;
+        internal override IReadOnlyList<DropdownOption> Items => m_Options;
+
         public void AddOptions(List<string> options)
         {
-            foreach (string option in options) m_Options.Add(new OptionData(option));
+            foreach (string option in options) m_Options.Add(new TOption { text = option });
             RefreshShownValue();
         }
 
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
+    }
 
-        public void RefreshShownValue()
-        {
-            if (captionText == null) return;
-            captionText.text = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)].text : "";
-        }
+    public class Dropdown : DropdownBase<Dropdown.OptionData>
+    {
+        [Serializable]
+        public class OptionData : DropdownOption { }
+
+        public Text captionText;
+
+        public override void RefreshShownValue() { if (captionText != null) captionText.text = Shown; }
 
         // The option list is never opened in the stand-in (nothing is drawn), so there is none to close.
         public void Hide() { }

@@ -17,8 +17,7 @@ namespace UnityEngine.EventSystems
             EventSystem es = Current();
             es.SetSelectedGameObject(go);
             EventSystem.pointerOverUI = true;
-            var data = new PointerEventData(es) { button = PointerEventData.InputButton.Left, position = go.transform.position, pointerPress = go };
-            data.pressPosition = data.position;
+            var data = new PointerEventData(es) { button = PointerEventData.InputButton.Left, position = go.transform.position };
             bool handled = Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             handled |= Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             handled |= Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
@@ -46,11 +45,10 @@ namespace UnityEngine.EventSystems
             if (go == null || !go.activeInHierarchy) return false;
             Selectable control = null;
             foreach (Selectable s in go.GetComponents<Selectable>())
-                if (s is Dropdown || s is TMP_Dropdown || s is Slider || s is Toggle) { control = s; break; }
+                if (s is DropdownBase || s is Slider || s is Toggle) { control = s; break; }
             if (control == null || !control.IsActive() || !control.IsInteractable()) return false;
             Current().SetSelectedGameObject(go);
-            if (control is Dropdown d) d.value = (int)value;
-            else if (control is TMP_Dropdown td) td.value = (int)value;
+            if (control is DropdownBase d) d.value = (int)value;
             else if (control is Slider sl) sl.value = value;
             else ((Toggle)control).isOn = value != 0;
             return true;
@@ -91,11 +89,10 @@ namespace UnityEngine.EventSystems
                 case Toggle x: return "Toggle isOn=" + x.isOn;
                 case Slider x: return "Slider value=" + x.value;
                 case TextInput x: return "InputField \"" + x.text + "\"";
-                case Dropdown x: return "Dropdown value=" + x.value + " \"" + (x.value < x.options.Count ? x.options[x.value].text : "") + "\" of " + x.options.Count;
+                case DropdownBase x: return "Dropdown value=" + x.value + " \"" + (x.value < x.Items.Count ? x.Items[x.value].text : "") + "\" of " + x.Items.Count;
                 case EventSystem x: return "selected=" + (x.currentSelectedGameObject != null ? x.currentSelectedGameObject.name : "none")
                     + (TouchScreenKeyboard.visible ? " keyboard=open" + (TouchScreenKeyboard.hideInput ? " input hidden" : "") : "");
                 case Joystick x: return "Joystick " + x.Direction;
-                case TMP_Dropdown x: return "Dropdown value=" + x.value + " \"" + (x.value < x.options.Count ? x.options[x.value].text : "") + "\" of " + x.options.Count;
                 default: return null;
             }
         }

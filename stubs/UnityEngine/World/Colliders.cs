@@ -8,7 +8,7 @@ namespace UnityEngine
         public bool enabled = true;
         public bool isTrigger;
 
-        public Collider() { Physics.Hook(); }
+        static Collider() { Physics.Hook(); }
 
         internal virtual bool HasBox => false;
         internal virtual Vector3 BoxCenter => Vector3.zero;
@@ -58,7 +58,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public float mass = 1f;
-        public bool isKinematic, useGravity = true;
+        public bool isKinematic;
         public float drag;
         public RigidbodyConstraints constraints;
     }

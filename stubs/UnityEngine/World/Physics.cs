@@ -9,14 +9,12 @@ namespace UnityEngine
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public struct RaycastHit
     {
         public Collider collider;
         public Vector3 point;
-        public float distance;
         public Transform transform => collider != null ? collider.transform : null;
     }
 
@@ -24,6 +22,8 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        static Physics() { Engine.Resetting += () => touching.Clear(); }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
             => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
@@ -58,7 +58,7 @@ namespace UnityEngine
                 if (tMin > tMax || tMin < 0 || tMin > best) continue;
                 best = tMin;
                 found = true;
-                hitInfo = new RaycastHit { collider = box, point = origin + dir * tMin, distance = tMin };
+                hitInfo = new RaycastHit { collider = box, point = origin + dir * tMin };
             }
             return found;
         }
@@ -66,8 +66,8 @@ namespace UnityEngine
         static IEnumerable<Collider> Live() =>
             Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled);
 
-        /// <summary>Called by each new collider; subscribes the trigger pass once.</summary>
-        internal static void Hook() { Engine.FixedStepped -= TriggerStep; Engine.FixedStepped += TriggerStep; }
+        /// <summary>Subscribes the trigger pass; called once, when the first collider is made.</summary>
+        internal static void Hook() => Engine.FixedStepped += TriggerStep;
 
         /// <summary>Overlapping boxes where one is a trigger get OnTriggerEnter once and OnTriggerExit when they part.</summary>
         static void TriggerStep()

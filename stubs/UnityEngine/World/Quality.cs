@@ -5,9 +5,17 @@ namespace UnityEngine
     public static class QualitySettings
     {
         static readonly string[] levelNames = { "Performant", "Balanced", "HighFidelity" };
-        static readonly Rendering.RenderPipelineAsset[] pipelines =
-            { new Rendering.Universal.UniversalRenderPipelineAsset(), new Rendering.Universal.UniversalRenderPipelineAsset(), new Rendering.Universal.UniversalRenderPipelineAsset() };
-        static int level = 1;
+        static Rendering.RenderPipelineAsset[] pipelines;
+        static int level;
+
+        static QualitySettings() { Start(); Engine.Resetting += Start; }
+        /// <summary>The level and assets a new start of the player has.</summary>
+        static void Start()
+        {
+            level = 1;
+            pipelines = new Rendering.RenderPipelineAsset[]
+                { new Rendering.Universal.UniversalRenderPipelineAsset(), new Rendering.Universal.UniversalRenderPipelineAsset(), new Rendering.Universal.UniversalRenderPipelineAsset() };
+        }
 
         public static string[] names => (string[])levelNames.Clone();
         public static int GetQualityLevel() => level;
@@ -15,7 +23,7 @@ namespace UnityEngine
         {
             if (index >= 0 && index < levelNames.Length) level = index;
         }
-        public static Rendering.RenderPipelineAsset renderPipeline { get => pipelines[level]; set => pipelines[level] = value; }
+        public static Rendering.RenderPipelineAsset renderPipeline => pipelines[level];
     }
 }
 

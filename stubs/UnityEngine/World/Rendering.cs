@@ -43,14 +43,9 @@ namespace UnityEngine
         public int GetInt(string property) => (int)GetFloat(property);
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
     }
 
-    public class Mesh : Object
-    {
-        public Vector3[] vertices = new Vector3[0];
-        public int subMeshCount = 1;
-    }
+    public class Mesh : Object { }
 
     public class MeshFilter : Component
     {

@@ -85,19 +85,15 @@ namespace UnityEngine.InputSystem
         }
     }
 
-    /// <summary>An action given directly or through a reference (asset).</summary>
+    /// <summary>An action given through a reference (asset), as the scenes give them.</summary>
     [Serializable]
     public struct InputActionProperty
     {
-        [SerializeField] private bool m_UseReference;
-        [SerializeField] private InputAction m_Action;
         [SerializeField] private InputActionReference m_Reference;
 
-        public InputActionProperty(InputAction action) { m_UseReference = false; m_Action = action; m_Reference = null; }
-        public InputActionProperty(InputActionReference reference) { m_UseReference = true; m_Action = null; m_Reference = reference; }
+        public InputActionProperty(InputActionReference reference) { m_Reference = reference; }
 
-        public InputAction action => m_UseReference ? (m_Reference != null ? m_Reference.action : null) : m_Action;
-        public InputActionReference reference => m_UseReference ? m_Reference : null;
+        public InputAction action => m_Reference != null ? m_Reference.action : null;
     }
 
     /// <summary>(A ScriptableObject in Unity; the core has none, so a plain Object.)</summary>

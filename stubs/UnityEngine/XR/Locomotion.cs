@@ -77,47 +77,41 @@ namespace UnityEngine.XR.Interaction.Toolkit
     }
 
     /// <summary>
-    /// The sum of both hands' move actions moves the rig on the ground plane, forward along the
-    /// forward source (default: the rig's camera), at moveSpeed metres a second; through the rig's
+    /// The left hand's move action moves the rig on the ground plane, forward along the
+    /// rig's camera, at moveSpeed metres a second; through the rig's
     /// CharacterController when it has an enabled one. Moving starts and ends a locomotion.
     /// </summary>
     public class ActionBasedContinuousMoveProvider : LocomotionProvider
     {
         [SerializeField] private float m_MoveSpeed = 1f;
-        [SerializeField] private Transform m_ForwardSource;
         [SerializeField] private InputActionProperty m_LeftHandMoveAction;
-        [SerializeField] private InputActionProperty m_RightHandMoveAction;
         private bool m_Moving;
 
         public float moveSpeed { get => m_MoveSpeed; set => m_MoveSpeed = value; }
-        public Transform forwardSource { get => m_ForwardSource; set => m_ForwardSource = value; }
         public InputActionProperty leftHandMoveAction { get => m_LeftHandMoveAction; set => m_LeftHandMoveAction = value; }
-        public InputActionProperty rightHandMoveAction { get => m_RightHandMoveAction; set => m_RightHandMoveAction = value; }
 
         protected virtual void OnEnable()
         {
             m_LeftHandMoveAction.action?.Enable();
-            m_RightHandMoveAction.action?.Enable();
         }
 
         protected virtual void OnDisable()
         {
             m_LeftHandMoveAction.action?.Disable();
-            m_RightHandMoveAction.action?.Disable();
         }
 
         protected virtual void Update()
         {
             XROrigin rig = origin;
             if (rig == null) return;
-            Vector2 input = Read(m_LeftHandMoveAction) + Read(m_RightHandMoveAction);
+            Vector2 input = Read(m_LeftHandMoveAction);
             if (input == Vector2.zero)
             {
                 if (m_Moving) { m_Moving = false; EndLocomotion(); }
                 return;
             }
             if (!m_Moving) { m_Moving = true; BeginLocomotion(); }
-            Transform source = m_ForwardSource != null ? m_ForwardSource : rig.Camera != null ? rig.Camera.transform : rig.transform;
+            Transform source = rig.Camera != null ? rig.Camera.transform : rig.transform;
             Vector3 forward = Vector3.ProjectOnPlane(source.forward, Vector3.up).normalized;
             Vector3 right = Vector3.Cross(Vector3.up, forward);
             input = Vector2.ClampMagnitude(input, 1f);

@@ -12,14 +12,13 @@ namespace UnityEngine
         public static bool hideInput { get; set; }
         public static bool visible => current != null && current.active;
 
-        public string text { get; set; }
-        public bool active { get; set; }
+        private bool active;
 
         /// <summary>Opens a keyboard in place of the one open before.</summary>
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default)
         {
             if (current != null) current.active = false;
-            current = new TouchScreenKeyboard { text = text, active = Application.platform == RuntimePlatform.Android };
+            current = new TouchScreenKeyboard { active = Application.platform == RuntimePlatform.Android };
             return current;
         }
     }

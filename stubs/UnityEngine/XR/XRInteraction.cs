@@ -1,27 +1,12 @@
 // Stand-in for the XR Interaction Toolkit's interaction core (UnityEngine.XR.Interaction.Toolkit): interaction manager, controllers, ray interactor, grab interactable, select events.
-using System;
 using System.Collections.Generic;
-using UnityEngine.Events;
 using UnityEngine.InputSystem;
 
 namespace UnityEngine.XR.Interaction.Toolkit
 {
-    public class SelectEnterEventArgs
-    {
-        public XRBaseInteractor interactorObject { get; set; }
-        public XRBaseInteractable interactableObject { get; set; }
-        public XRInteractionManager manager { get; set; }
-    }
-
-    public class SelectExitEventArgs
-    {
-        public XRBaseInteractor interactorObject { get; set; }
-        public XRBaseInteractable interactableObject { get; set; }
-        public XRInteractionManager manager { get; set; }
-    }
-
-    [Serializable] public sealed class SelectEnterEvent : UnityEvent<SelectEnterEventArgs> { }
-    [Serializable] public sealed class SelectExitEvent : UnityEvent<SelectExitEventArgs> { }
+    /// <summary>The game's overrides read nothing from the select events' data.</summary>
+    public class SelectEnterEventArgs { }
+    public class SelectExitEventArgs { }
 
     /// <summary>
     /// Each frame lets its interactors select or let go; an interactable is held by one interactor
@@ -44,7 +29,7 @@ namespace UnityEngine.XR.Interaction.Toolkit
 
         internal void Unregister(XRBaseInteractor interactor)
         {
-            if (interactor.hasSelection) SelectExit(interactor, interactor.firstInteractableSelected);
+            if (interactor.hasSelection) SelectExit(interactor, interactor.m_Selected);
             m_Interactors.Remove(interactor);
         }
 
@@ -54,25 +39,21 @@ namespace UnityEngine.XR.Interaction.Toolkit
                 if (interactor != null && interactor.isActiveAndEnabled) interactor.Process();
         }
 
-        public void SelectEnter(XRBaseInteractor interactor, XRBaseInteractable interactable)
+        internal void SelectEnter(XRBaseInteractor interactor, XRBaseInteractable interactable)
         {
-            if (interactable.isSelected) SelectExit(interactable.firstInteractorSelecting, interactable);
-            if (interactor.hasSelection) SelectExit(interactor, interactor.firstInteractableSelected);
+            if (interactable.m_Selector != null) SelectExit(interactable.m_Selector, interactable);
+            if (interactor.hasSelection) SelectExit(interactor, interactor.m_Selected);
             interactor.m_Selected = interactable;
             interactable.m_Selector = interactor;
-            var args = new SelectEnterEventArgs { interactorObject = interactor, interactableObject = interactable, manager = this };
-            interactor.SelectEntered(args);
-            interactable.SelectEntered(args);
+            interactable.SelectEntered(new SelectEnterEventArgs());
         }
 
-        public void SelectExit(XRBaseInteractor interactor, XRBaseInteractable interactable)
+        internal void SelectExit(XRBaseInteractor interactor, XRBaseInteractable interactable)
         {
             if (interactor.m_Selected != interactable) return;
             interactor.m_Selected = null;
             interactable.m_Selector = null;
-            var args = new SelectExitEventArgs { interactorObject = interactor, interactableObject = interactable, manager = this };
-            interactor.SelectExited(args);
-            interactable.SelectExited(args);
+            interactable.SelectExited(new SelectExitEventArgs());
         }
     }
 
@@ -90,11 +71,9 @@ namespace UnityEngine.XR.Interaction.Toolkit
     {
         [SerializeField] private InputActionProperty m_SelectAction;
         [SerializeField] private InputActionProperty m_ActivateAction;
-        [SerializeField] private InputActionProperty m_UIPressAction;
 
         public InputActionProperty selectAction { get => m_SelectAction; set => m_SelectAction = value; }
         public InputActionProperty activateAction { get => m_ActivateAction; set => m_ActivateAction = value; }
-        public InputActionProperty uiPressAction { get => m_UIPressAction; set => m_UIPressAction = value; }
 
         internal override bool selectPressed => m_SelectAction.action != null && m_SelectAction.action.ReadValue<float>() >= 0.5f;
 
@@ -102,14 +81,12 @@ namespace UnityEngine.XR.Interaction.Toolkit
         {
             m_SelectAction.action?.Enable();
             m_ActivateAction.action?.Enable();
-            m_UIPressAction.action?.Enable();
         }
 
         protected virtual void OnDisable()
         {
             m_SelectAction.action?.Disable();
             m_ActivateAction.action?.Disable();
-            m_UIPressAction.action?.Disable();
         }
     }
 
@@ -124,17 +101,15 @@ namespace UnityEngine.XR.Interaction.Toolkit
         internal XRBaseInteractable m_Selected;
         private bool m_WasSelectActive;
 
-        public XRInteractionManager interactionManager { get => m_InteractionManager; set => m_InteractionManager = value; }
+        public XRInteractionManager interactionManager => m_InteractionManager;
 
         /// <summary>Defaults to the controller on this object or a parent.</summary>
-        public XRBaseController xrController
+        private XRBaseController xrController
         {
             get { if (m_Controller == null) m_Controller = GetComponentInParent<XRBaseController>(); return m_Controller; }
-            set => m_Controller = value;
         }
 
         public bool hasSelection => m_Selected != null;
-        public XRBaseInteractable firstInteractableSelected => m_Selected;
 
         protected virtual void OnEnable()
         {
@@ -147,11 +122,6 @@ namespace UnityEngine.XR.Interaction.Toolkit
             if (m_InteractionManager != null) m_InteractionManager.Unregister(this);
             m_WasSelectActive = false;
         }
-
-        protected virtual void OnSelectEntered(SelectEnterEventArgs args) { }
-        protected virtual void OnSelectExited(SelectExitEventArgs args) { }
-        internal void SelectEntered(SelectEnterEventArgs args) => OnSelectEntered(args);
-        internal void SelectExited(SelectExitEventArgs args) => OnSelectExited(args);
 
         /// <summary>The interactable this interactor would select now.</summary>
         protected virtual bool TryGetSelectTarget(out XRBaseInteractable target)
@@ -176,12 +146,10 @@ namespace UnityEngine.XR.Interaction.Toolkit
         }
     }
 
-    /// <summary>Casts along its transform's forward (Physics.Raycast) up to maxRaycastDistance.</summary>
+    /// <summary>Casts along its transform's forward (Physics.Raycast) up to its max raycast distance.</summary>
     public class XRRayInteractor : XRBaseInteractor
     {
         [SerializeField] private float m_MaxRaycastDistance = 30f;
-
-        public float maxRaycastDistance { get => m_MaxRaycastDistance; set => m_MaxRaycastDistance = value; }
 
         /// <summary>The ray's nearest hit; none while the interactor is off.</summary>
         public bool TryGetCurrent3DRaycastHit(out RaycastHit raycastHit)
@@ -199,26 +167,12 @@ namespace UnityEngine.XR.Interaction.Toolkit
 
     public class XRBaseInteractable : MonoBehaviour
     {
-        [SerializeField] private XRInteractionManager m_InteractionManager;
-        [SerializeField] private SelectEnterEvent m_SelectEntered = new SelectEnterEvent();
-        [SerializeField] private SelectExitEvent m_SelectExited = new SelectExitEvent();
         internal XRBaseInteractor m_Selector;
-
-        public XRInteractionManager interactionManager { get => m_InteractionManager; set => m_InteractionManager = value; }
-        public SelectEnterEvent selectEntered { get => m_SelectEntered; set => m_SelectEntered = value; }
-        public SelectExitEvent selectExited { get => m_SelectExited; set => m_SelectExited = value; }
-        public bool isSelected => m_Selector != null;
-        public XRBaseInteractor firstInteractorSelecting => m_Selector;
 
         /// <summary>A copy of a held object starts free.</summary>
         protected virtual void Awake()
         {
             m_Selector = null;
-        }
-
-        protected virtual void OnEnable()
-        {
-            if (m_InteractionManager == null) m_InteractionManager = XRInteractionManager.FindOrCreate();
         }
 
         /// <summary>Disabling or destroying a held object lets go of it first.</summary>
@@ -227,8 +181,8 @@ namespace UnityEngine.XR.Interaction.Toolkit
             if (m_Selector != null) m_Selector.interactionManager.SelectExit(m_Selector, this);
         }
 
-        protected virtual void OnSelectEntered(SelectEnterEventArgs args) => m_SelectEntered.Invoke(args);
-        protected virtual void OnSelectExited(SelectExitEventArgs args) => m_SelectExited.Invoke(args);
+        protected virtual void OnSelectEntered(SelectEnterEventArgs args) { }
+        protected virtual void OnSelectExited(SelectExitEventArgs args) { }
         internal void SelectEntered(SelectEnterEventArgs args) => OnSelectEntered(args);
         internal void SelectExited(SelectExitEventArgs args) => OnSelectExited(args);
     }

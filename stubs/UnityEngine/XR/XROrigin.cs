@@ -10,7 +10,6 @@ namespace Unity.XR.CoreUtils
     public class XROrigin : MonoBehaviour
     {
         [SerializeField] private Camera m_Camera;
-        [SerializeField] private GameObject m_OriginBaseGameObject;
         [SerializeField] private GameObject m_CameraFloorOffsetObject;
         [SerializeField] private float m_CameraYOffset = 1.1176f;
 
@@ -18,15 +17,10 @@ namespace Unity.XR.CoreUtils
         public Camera Camera
         {
             get { if (m_Camera == null) m_Camera = GetComponentInChildren<Camera>(); return m_Camera; }
-            set => m_Camera = value;
         }
 
-        /// <summary>Defaults to this object.</summary>
-        public GameObject Origin
-        {
-            get => m_OriginBaseGameObject != null ? m_OriginBaseGameObject : gameObject;
-            set => m_OriginBaseGameObject = value;
-        }
+        /// <summary>The rig's base object: this one (the scenes set no other).</summary>
+        public GameObject Origin => gameObject;
 
         public GameObject CameraFloorOffsetObject
         {
