@@ -88,12 +88,14 @@ namespace Tests
             Assert.True(Harness.Find("Store_Frame").activeSelf);
         }
 
+        static void Register(Harness h, string email) => h.Run("type Input_New_User dana", "type Input_New_Password pw1", "type Input_Phone 555",
+            "type Input_email " + email, "type Input_Address 1 Road", "type Input_City Irbid", "click Btn_Register");
+
         [Fact]
         public void RegisteringAndActivatingLetsTheUserLogIn()
         {
             using var h = Loaded();
-            h.Run("type Input_New_User dana", "type Input_New_Password pw1", "type Input_Phone 555", "type Input_email dana@example.com",
-                "type Input_Address 1 Road", "type Input_City Irbid", "click Btn_Register");
+            Register(h, "dana@example.com");
             Harness.Until(() => Status == "Your account has been created, Activate it", what: Status);
             Assert.True(Harness.Find("Activation_Frame").activeSelf);
             string id = AddUser.ins.RegisteredUser;
@@ -112,8 +114,7 @@ namespace Tests
         public void RegisterChecksEveryFieldAndTheName()
         {
             using var h = Loaded();
-            h.Run("type Input_New_User dana", "type Input_New_Password pw1", "type Input_Phone 555", "type Input_email dana.example.com",
-                "type Input_Address 1 Road", "type Input_City Irbid", "click Btn_Register");
+            Register(h, "dana.example.com");
             Assert.Equal("Please fill all information correctly", Status);
             h.Run("type Input_email dana@example.com", "type Input_City  ", "click Btn_Register");
             Assert.Equal("Please fill all information correctly", Status);
