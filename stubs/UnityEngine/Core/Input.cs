@@ -24,19 +24,25 @@ namespace UnityEngine
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         /// <summary>No typed command makes a touch, so the list stays empty.</summary>
         static readonly List<Touch> touchList = new List<Touch>();
+        static bool fixedStepRan;
 
         static Input()
         {
+            // A pressed key is held until a fixed step has run, since scripts read it in FixedUpdate too.
+            Engine.FixedStepped += () => fixedStepRan = true;
             Engine.FrameEnded += () =>
             {
                 up.Clear();
-                foreach (KeyCode k in down) { held.Remove(k); up.Add(k); }
                 down.Clear();
+                if (!fixedStepRan) return;
+                fixedStepRan = false;
+                foreach (KeyCode k in held) up.Add(k);
+                held.Clear();
             };
-            Engine.Resetting += () => { down.Clear(); held.Clear(); up.Clear(); axes.Clear(); };
+            Engine.Resetting += () => { down.Clear(); held.Clear(); up.Clear(); axes.Clear(); fixedStepRan = false; };
         }
 
-        /// <summary>Stand-in: the key goes down for one frame (GetKeyDown and GetKey), up the next.</summary>
+        /// <summary>Stand-in: the key goes down for one frame (GetKeyDown), is held through the first fixed step, then up.</summary>
         public static void SetKey(KeyCode key) { down.Add(key); held.Add(key); }
         /// <summary>Stand-in: the mouse button is pressed for one frame at the screen point.</summary>
         public static void SetMouse(int button, Vector3 position) { mousePosition = position; SetKey(KeyCode.Mouse0 + button); }
