@@ -73,7 +73,8 @@ namespace Tests
             h.Run("click BtnAdd", "type inputCode C300", "type inputName Soda Can", "type inputBrand Fizz", "type inputWeight 0.33",
                 "type inputWidth 0.07", "type inputHeight 0.12", "type inputDepth 0.07", "pick dropdownBundleOS 1",
                 "click BtnChangeBundle", "type FileBrowser_Path " + bundle, "click FileBrowser_Select",
-                "click BtnChangeThumb", "type FileBrowser_Path " + thumb, "click FileBrowser_Select", "click BtnAddNew");
+                "click BtnChangeThumb", "type FileBrowser_Path " + thumb, "click FileBrowser_Select",
+                "click BtnChangeThumb", "click FileBrowser_Cancel", "click BtnAddNew"); // a thumb dialog leaves the bundle picked
             Harness.Until(() => Dropdown("dropdownItems").value == 5 && Field("inputCode") == "C300", 20, "item added");
             Assert.Equal("Item`s data updated successfully", Status);
             Assert.Equal("Soda Can", (string)Item(Server(h, "db/catalogue.json"), "C300")["nam"]);

@@ -46,6 +46,11 @@ namespace Tests
             Assert.Equal("Wrong credentials, Check username or password", Status);
             Assert.True(Login.ins.Btn_Login.interactable && Login.ins.Input_User.interactable);
             Assert.False(Harness.Find("Store_Frame").activeSelf);
+            // Values written on the device are no account the server knows, and give no admin rights.
+            PlayerPrefs.SetString("User", "mallory"); PlayerPrefs.SetString("Pass", "x"); PlayerPrefs.SetInt("AdminOwn", 2);
+            LogIn(h, "mallory", "x");
+            Assert.Equal("Wrong credentials, Check username or password", Status);
+            Assert.Equal("LoginMenu", SceneManager.GetActiveScene().name);
             LogIn(h, "newbie", "newbie123");
             Assert.Equal("Activate your account", Status);
             Harness.Until(() => Harness.Find("Activation_Frame").activeSelf, what: "activation frame");
@@ -63,7 +68,7 @@ namespace Tests
         }
 
         [Fact]
-        public void RememberMeFillsTheFieldsAtTheNextStart()
+        public void RememberMeFillsTheNameAtTheNextStartAndKeepsNoPassword()
         {
             using (var h = Loaded())
             {
@@ -75,7 +80,8 @@ namespace Tests
             SceneManager.LoadSceneNow("LoginMenu");
             Harness.Frame();
             Assert.Equal("admin2", Login.ins.Input_User.text);
-            Assert.Equal("admin123", Login.ins.Input_Password.text);
+            Assert.Equal("", Login.ins.Input_Password.text);
+            Assert.False(PlayerPrefs.HasKey("Pass"));
         }
 
         [Fact]
@@ -118,6 +124,10 @@ namespace Tests
             Assert.Equal("Please fill all information correctly", Status);
             h.Run("type Input_email dana@example.com", "type Input_City  ", "click Btn_Register");
             Assert.Equal("Please fill all information correctly", Status);
+            h.Run("type Input_City Irbid", "type Input_Phone +962 555", "click Btn_Register");
+            Assert.Equal("Please fill all information correctly", Status); // a phone that is no whole number
+            Assert.True(Login.ins.Btn_Register.interactable);
+            h.Run("type Input_Phone 555");
             h.Run("type Input_City Irbid", "type Input_New_User Customer", "click Btn_Register");
             Harness.Until(() => Status == "User exists, try another name", what: Status);
         }
@@ -131,6 +141,14 @@ namespace Tests
             Assert.False(Login.ins.Btn_Start_Shopping.interactable);
             h.Run("click Avatar_Casual");
             Assert.Equal("Avatar_Casual", AvatarDownloader.ins.Char_Name_Preview.text);
+            // A download that fails leaves shopping open with the avatar already loaded.
+            string casual = Path.Combine(h.ServerData, "res/characters/Avatar_Casual");
+            File.Move(casual, casual + ".away");
+            h.Run("pick dropdown_Stores 1", "click Download_Avatar");
+            Harness.Until(() => AvatarDownloader.ins.downloadAvatar_Btn.interactable, what: "failed download");
+            Assert.True(AvatarDownloader.ins.is_Avatar_Downloaded && Login.ins.Btn_Start_Shopping.interactable);
+            Assert.Equal("Start Shopping", Login.ins.Btn_Start_Shopping.GetComponentInChildren<Text>().text);
+            File.Move(casual + ".away", casual);
             h.Run("click Download_Avatar");
             Harness.Until(() => AvatarDownloader.ins.downloadAvatar_Btn.GetComponentInChildren<Text>().text == "Ready to use", what: "avatar download");
             h.Run("wait 0.2");

@@ -91,6 +91,9 @@ namespace Tests
             Assert.False(avatar.GetComponent<Animator>().GetBool("isWalking"));
             Assert.Equal(0, avatar.transform.position.y, 2);
             Assert.Equal(follow.head.vrTarget.position.z - 0.05f, follow.head.ikTarget.position.z, 2);
+            // The IK hints stand where they were put relative to the avatar.
+            Vector3 hint = avatar.transform.InverseTransformPoint(Harness.Find("RightHand_hint").transform.position);
+            Assert.Equal((0.5f, -0.5f, -0.5f), (hint.x, (float)System.Math.Round(hint.y, 3), hint.z));
 
             Transform cam = Camera.main.transform;
             h.Run("axis Mouse Y -30", "wait 0.2");
@@ -101,6 +104,15 @@ namespace Tests
             Transform door = Harness.Find("Left_Door").transform;
             h.Run("axis Horizontal 1", "wait 1", "axis Horizontal 0", "wait 1");
             Assert.InRange(door.localEulerAngles.y, 0, 10);
+            h.Run("wait 0.5");
+            Assert.Equal(0, door.localEulerAngles.y % 360, 1); // fully open
+
+            // The mouse turns the view once a frame while the right button is held, whatever the physics steps.
+            float yaw = cam.localEulerAngles.y;
+            Input.SetAxis("Mouse X", 1);
+            for (int i = 0; i < 30; i++) { Input.SetMouse(1, new Vector3(960, 540, 0)); Harness.Frame(); }
+            Input.SetAxis("Mouse X", 0);
+            Assert.Equal(yaw + 60, cam.localEulerAngles.y, 1);
         }
 
         static string Text(string name) => Harness.Find(name).GetComponent<Text>().text;
@@ -204,6 +216,8 @@ namespace Tests
             Assert.Equal("Coffee -Ex C", Harness.Find("Label").GetComponent<Text>().text);
             h.Run("type Search post");
             Assert.Equal(new[] { "Summer Poster" }, AdminItemUI.ins.Ch_Item_Dropdown.options.Select(o => o.text));
+            h.Run("type Search o");
+            Assert.Equal(0, AdminItemUI.ins.Ch_Item_Dropdown.value); // the first of several matches
             h.Run("type Search", "pick Ch_Item_Dropdown 4", "click Preview_Item", "click Apply_Item_Changes", "click Btn_Delete", "wait 0.1", "drag A102 -10 0");
             Assert.Equal(5, AdminItemUI.ins.Ch_Item_Dropdown.options.Count);
             Assert.Equal(new[] { "A102", "B200", "A101" }, Elements());
@@ -222,6 +236,9 @@ namespace Tests
         [Fact]
         public void ShelvesKeepTheirOwnSizeFillWholeItemsAndSkipAnItemTheServerLacks()
         {
+            // On a device whose locale writes 1,2 for 1.2 the layout's sizes still read as written.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             using var h = new Harness();
             string layout = Path.Combine(h.ServerData, "res/stores/Store-1.json");
             File.WriteAllText(layout, File.ReadAllText(layout).Replace("\"w\":\"1.2\"", "\"w\":\"2.4\""));
@@ -238,6 +255,7 @@ namespace Tests
             Assert.Equal((4, 1, 25), (poster.widthNum, poster.heightNum, poster.depthNum));
             Assert.Equal(new Vector3(1.2f, 0.4f, 0.5f), poster.ItemsGroupBoxCollider.size);
             Assert.False(File.Exists(StoreDirectory.LocalAssetBundlesPath + "A100.bundle"));
+            System.Globalization.CultureInfo.CurrentCulture = culture;
         }
 
         [Fact]
@@ -262,7 +280,7 @@ namespace Tests
             Renderer jar = assets.loadedAssets["A100"].GetComponentInChildren<Renderer>();
             Assert.Equal(new[] { "Coffee_low" }, jar.sharedMaterials.Select(m => m.name));
             Assert.Equal("Universal Render Pipeline/Simple Lit", jar.sharedMaterials[0].shader.name);
-            Assert.Equal("Coffee_high", assets.assetsHighMats["A1000"].name);
+            Assert.Equal("Coffee_high", assets.assetsHighMats["A100_0_0"].name);
             StoreData.itemsCodeDictionary["A101"].info.type = "5";
             Assert.False(Load("A101"));
             Assert.False(File.Exists(StoreDirectory.LocalAssetBundlesPath + "A101.bundle"));
@@ -316,6 +334,9 @@ namespace Tests
             Save();
             Harness.Until(() => done);
             Assert.Equal("{\"1\":[{\"itemCode\":\"A100\",\"ItemQty\":1}],\"2\":[{\"itemCode\":\"A102\",\"ItemQty\":3}]}", Basket(h));
+            Basket_Updates.ins.AddStoreIdToBasket(3); // a new store's entry is saved on the server
+            Harness.Until(() => Basket(h).Contains("\"3\":[{\"itemCode\":\"A100\",\"ItemQty\":1}]"), what: "new store entry");
+            GetUsersData.ins.GetBasketItemsById(99, 1); // no such user: nothing to read, no exception
             Object.DestroyImmediate(Basket_Items.ins._Container.transform.GetChild(0).gameObject);
             Save();
             Harness.Until(() => done);
@@ -360,6 +381,8 @@ namespace Tests
             Assert.Equal(new[] { "A102", "B201" }, Elements());
             Assert.Equal((2, 14), (Admin_Control.ins.board_id, Admin_Control.ins.shelf_id));
             h.Run("pick Ch_Item_Dropdown 4", "click Show_Add_New_Items_Panel");
+            h.Run(Enumerable.Repeat("click Add_items_DropDown_Btn", 16).ToArray());
+            Assert.Equal(Enumerable.Repeat("A102", 16), AdminItemUI.ins.uiItemAddContainer.transform.Cast<Transform>().Select(t => t.name));
             AdminItemUI.ins.Show_Change_Admin_Items_Panel("A102");
             Assert.Equal(4, AdminItemUI.ins.Ch_Item_Dropdown.value);
             h.Run("click Btn_Delete", "wait 0.1", "click Update_Data_Locally", "wait 1");

@@ -36,7 +36,7 @@ namespace Tests
             string text = console.debugText.text;
             Assert.Equal("<color=yellow>two</color>\nthree\nfour\n", text);
             Debug.LogError("bad");
-            Assert.StartsWith("three\nfour\n<color=red>bad</color>\n<color=red>", console.debugText.text);
+            Assert.Equal(3, console.debugText.text.Count(c => c == '\n')); // a stack trace's lines count too
         }
 
         [Fact]
@@ -74,7 +74,7 @@ namespace Tests
         public void UpdateSubJsonFollowsTheCatalogueKeepsIdsAndDropsWhatIsGone()
         {
             using var h = Loaded();
-            string main = "[{\"code\":\"B\",\"desc\":\"new b\",\"note\":\"nb\"},{\"code\":\"N\",\"desc\":\"n\",\"note\":\"\"},{\"code\":\"A\",\"desc\":\"new a\",\"note\":\"\"}]";
+            string main = "[{\"code\":\"B\",\"desc\":\"new b\",\"note\":\"nb\"},{\"code\":\"N\"},{\"code\":\"A\",\"desc\":\"new a\",\"note\":\"\"}]";
             string sub = "[{\"id\":3,\"code\":\"A\",\"desc\":\"a\",\"note\":\"x\",\"price\":\"2.00\"},{\"id\":7,\"code\":\"B\",\"desc\":\"b\",\"note\":\"\",\"price\":\"1.00\"},{\"id\":5,\"code\":\"G\",\"desc\":\"g\",\"note\":\"\"}]";
             var logs = Logs();
             JsonData merged = JsonMapper.ToObject(JSONComparer.ins.UpdateSubJson(main, sub));
@@ -83,7 +83,7 @@ namespace Tests
             Assert.Equal("new b", merged[0]["desc"].ToString());
             Assert.Equal("nb", merged[0]["note"].ToString());
             Assert.Equal("1.00", merged[0]["price"].ToString());
-            Assert.Equal("0.0", merged[1]["price"].ToString());
+            Assert.Equal(("0.0", "", ""), (merged[1]["price"].ToString(), merged[1]["desc"].ToString(), merged[1]["note"].ToString()));
             Assert.Equal("1", merged[1]["layers"].ToString());
             Assert.Contains("Some items removed due to main JSON file", logs);
         }

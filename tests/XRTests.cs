@@ -22,8 +22,8 @@ namespace Tests
         }
 
         /// <summary>Logs in from the start (answering the permission dialog on Android) and enters the store with the XR
-        /// rig; a refused login stays in the login menu.</summary>
-        static Harness Enter(string user = "customer", string pass = "shop123", Harness h = null)
+        /// rig; a refused login stays in the login menu. atLoad runs as the Supermarket loads.</summary>
+        static Harness Enter(string user = "customer", string pass = "shop123", Harness h = null, Action atLoad = null)
         {
             h ??= new Harness();
             if (Harness.Find("PermissionDialog")) h.Run("click Permission_Allow", "click Permission_Allow");
@@ -33,6 +33,7 @@ namespace Tests
             if (SceneManager.GetActiveScene().name == "LoginMenu" && Harness.Find("Store_Frame").activeSelf) h.Run("pick dropdown_Stores 1", "click Btn_Start_Shopping");
             Harness.Until(() => SceneManager.GetActiveScene().name == "Supermarket" || Login.ins.txt_Status.text.Contains("cannot"), what: "Supermarket");
             if (SceneManager.GetActiveScene().name != "Supermarket") return h;
+            atLoad?.Invoke();
             Harness.Until(() => Player_references.ins.is_Char_System_Created, 30, "character");
             ChargeStore store = UnityEngine.Object.FindObjectOfType<ChargeStore>();
             Harness.Until(() => store.boards.Length > 0 && store.boards.All(b => b != null && b.theBoard != null && !b.enabled && b.shelves.All(s => !s.enabled)), 30, "store built");
@@ -68,6 +69,7 @@ namespace Tests
             Assert.Equal(RenderMode.WorldSpace, canvas.renderMode);
             Assert.Equal(T("Player_Tools"), canvas.transform.parent);
             Assert.Equal(0.001f, canvas.transform.localScale.x, 5);
+            Assert.Equal(500, canvas.GetComponent<RectTransform>().sizeDelta.x, 1); // half a metre wide
             Assert.Equal(new Vector3(0, 0, 0.9f), T("Shopping_Cart").position); // on the floor before the camera
 
             // The teleport button swaps the rays; the trigger logs.
@@ -98,6 +100,20 @@ namespace Tests
             Assert.Null(T("Shopping_Cart").GetComponent<Rigidbody>());
             Assert.True(rig.position.z > 0.5f);
             Assert.Equal(1, rig.position.y, 3);
+        }
+
+        [Fact]
+        public void ARigSpawnedAwayFromTheOriginCarriesTheAvatarAndMovesAfterTheSpawnTeleport()
+        {
+            using var xr = new XR();
+            using Harness h = Enter(atLoad: () => SystemDetection.Instance.SpwanPoint.position = new Vector3(2, 1, 3));
+            Transform rig = SystemDetection.Instance.InputDevice.transform;
+            Assert.Equal(new Vector3(2, 1, 3), rig.position);
+            CharacterController body = rig.GetComponentInChildren<CharacterController>();
+            Assert.Equal(new Vector3(0, 0.3f, 0), body.center); // the avatar stands under the rig
+            Assert.True(body.enabled);
+            h.Run("value Move 0 1", "wait 0.5", "value Move 0 0");
+            Assert.True(rig.position.z > 3.5f);
         }
 
         [Fact]

@@ -58,8 +58,8 @@ public class Basket_Updates : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds the on-screen rows only as a new store entry. An existing entry for store_id is left
-    /// unchanged, and an empty container adds nothing.
+    /// Adds the on-screen rows only as a new store entry and saves the basket on the server. An
+    /// existing entry for store_id is left unchanged, and an empty container adds nothing.
     /// </summary>
     public void AddStoreIdToBasket(int store_id)
     {
@@ -114,6 +114,8 @@ public class Basket_Updates : MonoBehaviour
             {
                 mainBasket.Add(storeIdStr, updatedItems);
                 Debug.Log("Added new store ID " + storeIdStr + " to mainBasket.");
+                // UpdateOrAddItemToBasket adds this same new entry and posts the basket to the server.
+                StartCoroutine(UpdateOrAddItemToBasket(store_id));
             }
             else
             {
@@ -219,7 +221,7 @@ public class Basket_Updates : MonoBehaviour
         form.AddField("userID", Login.ins.userID);
 
         // The body is form-encoded with the fields "basket" and "userID".
-        UnityWebRequest updateRequest = UnityWebRequest.Post(url, form);
+        using UnityWebRequest updateRequest = UnityWebRequest.Post(url, form);
         yield return updateRequest.SendWebRequest();
 
         if (updateRequest.result == UnityWebRequest.Result.Success)

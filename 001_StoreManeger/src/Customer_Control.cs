@@ -1,3 +1,4 @@
+using System.Globalization;
 using StoreManeger;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -64,7 +65,7 @@ public class Customer_Control : MonoBehaviour
         GameObject copy = GameObject.CreatePrimitive(PrimitiveType.Cube);
         copy.name = item.code;
         copy.transform.position = raycastHit.point - rayInteractor.transform.forward * 0.1f;
-        copy.transform.localScale = new Vector3(float.Parse(item.info.w), float.Parse(item.info.h), float.Parse(item.info.d));
+        copy.transform.localScale = new Vector3(float.Parse(item.info.w, CultureInfo.InvariantCulture), float.Parse(item.info.h, CultureInfo.InvariantCulture), float.Parse(item.info.d, CultureInfo.InvariantCulture));
         // Kinematic, so it waits in the air for the grab instead of falling.
         copy.AddComponent<Rigidbody>().isKinematic = true;
         copy.AddComponent<GrabReleaseCheck>().XR_Origin = XR_References.instance.XR_Origin;

@@ -43,13 +43,13 @@ public class DebugConsole : MonoBehaviour
         }
 
         logMessages += logEntry; // Add new log message
-        lineCount++; // Increase line count
+        lineCount += logEntry.Split('\n').Length - 1; // Increase line count by the entry's lines
 
-        // If the number of lines exceeds maxLines, remove the oldest log
-        if (lineCount > maxLines)
+        // While the number of lines exceeds maxLines, remove the oldest line
+        while (lineCount > maxLines)
         {
-            // Removes text up to and including the first newline; with maxLines 20, the 21st entry
-            // drops the oldest line.
+            // Removes text up to and including the first newline; with maxLines 20, a 21st line
+            // drops the oldest one.
             int firstNewLineIndex = logMessages.IndexOf("\n");
             logMessages = logMessages.Substring(firstNewLineIndex + 1); // Remove the oldest line
             lineCount--; // Decrease line count

@@ -56,7 +56,7 @@ public class ItemSearch : MonoBehaviour
 
         // Add filtered options to the dropdown
         dropdown.AddOptions(filteredOptions);
-        dropdown.value = 1;
+        dropdown.value = 0;
         dropdown.RefreshShownValue();
     }
 

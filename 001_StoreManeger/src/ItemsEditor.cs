@@ -103,6 +103,7 @@ public class ItemsEditor : MonoBehaviour
 
     private string dialogExtension;
     private string dialogType;
+    private Coroutine loadThumb; // the running Load_thumb
     string bundleFilePath;
     bool Item_Sort_Mode;
     bool isNormalAdmin;
@@ -353,7 +354,8 @@ public class ItemsEditor : MonoBehaviour
         inputDesc.text = item.desc;
         inputNote.text = item.note;
 
-        StartCoroutine(Load_thumb(item.code));
+        if (loadThumb != null) StopCoroutine(loadThumb); // an earlier item's thumb must not come in late
+        loadThumb = StartCoroutine(Load_thumb(item.code));
     }
     void UpdateFields2(int index)
     {
@@ -372,7 +374,8 @@ public class ItemsEditor : MonoBehaviour
         inputNote2.text = item.note;
         inputLayer.text = item.layers;
 
-        StartCoroutine(Load_thumb(item.code));
+        if (loadThumb != null) StopCoroutine(loadThumb);
+        loadThumb = StartCoroutine(Load_thumb(item.code));
 
     }
     IEnumerator SaveUpdatedFields(string codeToUpdate)
@@ -471,8 +474,9 @@ public class ItemsEditor : MonoBehaviour
 
 
         string thumpLocalPath = StoreManeger.StoreDirectory.LocalAssetItemsThumpPath + StoreData.itemsCodeDictionary[code].info.code + ".png";
-        // This waits, with no time limit, until the thumbnail file exists on disk, then loads it a
-        // second time so a thumbnail that was still downloading replaces the first one.
+        // This waits, with no time limit (until another item is chosen), until the thumbnail file
+        // exists on disk, then loads it a second time so a thumbnail that was still downloading
+        // replaces the first one.
         yield return new WaitUntil(() => File.Exists(thumpLocalPath));
 
         StoreData.itemsCodeDictionary[code].info.LoadThumpTexture();
@@ -978,7 +982,7 @@ public class ItemsEditor : MonoBehaviour
     public void ClearInputs2()
     {
 
-        inputCode.text = "";
+        inputCode2.text = "";
         inputP_D.text = "";
         inputE_D.text = "";
         inputPrice.text = "";
@@ -1059,11 +1063,11 @@ public class ItemsEditor : MonoBehaviour
     public void OpenFileDialog(string extension)
     {
         FileBrowser.SetFilters(false, new FileBrowser.Filter("Files", extension));
-        // Only the first picked path is used. On cancel bundleFilePath is cleared, so a later type
-        // "0" upload gets a null path.
+        // Only the first picked path is used. Cancelling the bundle dialog clears bundleFilePath, so a
+        // later type "0" upload gets a null path.
         FileBrowser.ShowLoadDialog(
             (paths) => { OpenPreviewImage(paths[0]); if (dialogType == "Bundle") bundleFilePath = paths[0]; },
-            () => { Debug.Log("Canceled"); bundleFilePath = null; },
+            () => { Debug.Log("Canceled"); if (dialogType == "Bundle") bundleFilePath = null; },
             FileBrowser.PickMode.Files, false, null, null, "Select File", "Select");
     }
 

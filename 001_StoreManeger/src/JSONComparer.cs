@@ -108,8 +108,8 @@ public class JSONComparer : MonoBehaviour
         // gets 9.
         newItem["id"] = lastId++; // Default or additional fields if necessary
         newItem["code"] = item1["code"] ?? "";
-        newItem["desc"] = item1["desc"] ?? "";
-        newItem["note"] = item1["note"] ?? "";
+        newItem["desc"] = ((IDictionary)item1).Contains("desc") ? item1["desc"] ?? "" : "";
+        newItem["note"] = ((IDictionary)item1).Contains("note") ? item1["note"] ?? "" : "";
         newItem["p_d"] = "";
         newItem["e_d"] = "";
         newItem["price"] = "0.0";

@@ -23,9 +23,8 @@ public class Open_Doors : MonoBehaviour
             time += (1 * Time.deltaTime);
             Left_Door.transform.localEulerAngles = new Vector3(Left_Door.transform.localEulerAngles.x, Mathf.Lerp(90, 0, time), Left_Door.transform.localEulerAngles.z);
             Right_Door.transform.localEulerAngles = new Vector3(Right_Door.transform.localEulerAngles.x, Mathf.Lerp(90, 180, time), Right_Door.transform.localEulerAngles.z);
-            // Stops just past 0.9 and time is never reset. At 0.92 the left door sits at about 7
-            // degrees.
-            if (time > 0.9)
+            // Stops once fully open (the lerp clamps at 1); time is never reset.
+            if (time >= 1)
             {
                 Is_Entered = false;
             }

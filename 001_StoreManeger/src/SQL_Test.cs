@@ -22,7 +22,7 @@ public class SQL_Test : MonoBehaviour
         string serverUrl = StoreDirectory.PhpPath + "InsertOrder.php";
         print(serverUrl);
 
-        UnityWebRequest request = UnityWebRequest.Post(serverUrl, form);
+        using UnityWebRequest request = UnityWebRequest.Post(serverUrl, form);
         
         // Send the request and wait for a response
         yield return request.SendWebRequest();

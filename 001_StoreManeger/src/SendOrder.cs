@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using StoreManeger;
 using TMPro;
 using UnityEngine;
@@ -56,7 +57,7 @@ public class SendOrder : MonoBehaviour
             {
                 ItemName = itemNameText,
                 quantity = int.Parse(quantityText),
-                price = float.Parse(priceText)
+                price = float.Parse(priceText, CultureInfo.InvariantCulture)
             };
 
             basketItems.Add(itemData);
@@ -82,7 +83,7 @@ public class SendOrder : MonoBehaviour
         string serverUrl = StoreDirectory.PhpPath + "InsertOrder.php";
         print(serverUrl);
 
-        UnityWebRequest request = UnityWebRequest.Post(serverUrl, form);
+        using UnityWebRequest request = UnityWebRequest.Post(serverUrl, form);
         // The cover blocks the cart and settings stay disabled while the request is in flight.
         Basket_Items.ins.Cart_Panel_Cover.SetActive(true);
         Basket_Items.ins.Cart_Panel_Cover.GetComponentInChildren<Text>().color = Color.black;
@@ -153,7 +154,7 @@ public class SendOrder : MonoBehaviour
         string jsonData = JsonUtility.ToJson(emailDetails);
 
         // Create a UnityWebRequest instance
-        UnityWebRequest request = new(apiSend, "POST");
+        using UnityWebRequest request = new(apiSend, "POST");
 
         // Convert the JSON string to bytes and attach it to the request
         byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(jsonData);

@@ -73,7 +73,7 @@ public class SwitchCanvasMode : MonoBehaviour
         // Set canvas to World Space
         uiCanvas.renderMode = RenderMode.WorldSpace;
         RectTransform canvasRect = uiCanvas.GetComponent<RectTransform>();
-        canvasRect.sizeDelta = new Vector2(0.5f, 0.5f);
+        canvasRect.sizeDelta = new Vector2(0.5f, 0.5f) / uiCanvas.transform.localScale.x; // half a metre a side, in canvas units
 
         // Set parent and position
         uiCanvas.transform.SetParent(Player_references.ins.Player_Tools.transform, true);

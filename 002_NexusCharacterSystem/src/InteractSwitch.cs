@@ -41,11 +41,13 @@ public class InteractSwitch : MonoBehaviour
     }
     /// <summary>
     /// This is subscribed to endLocomotion, so it runs after every locomotion this provider ends,
-    /// not only the spawn teleport. It reapplies the camera height each time.
+    /// not only the spawn teleport. It reapplies the camera height and turns the CharacterController
+    /// back on each time.
     /// </summary>
     void OnTeleportCompleted(LocomotionSystem locomotionSystem)
     {
         SystemDetection.Instance.InputDevice.GetComponentInChildren<XROrigin>().CameraYOffset = CharController.instance.CameraOffset;
+        SystemDetection.Instance.InputDevice.GetComponentInChildren<XROrigin>().GetComponent<CharacterController>().enabled = true;
         Debug.Log("Teleportation completed!");
     }
 
@@ -74,8 +76,9 @@ public class InteractSwitch : MonoBehaviour
         }
         else
         {
-            // Switching back waits 0.1 s. Switching on has no delay.
+            // Switching back waits 0.1 s, unless switched on meanwhile. Switching on has no delay.
             yield return new WaitForSeconds(0.1f);
+            if (is_On) yield break;
             TeleportInteract.SetActive(false);
             RayInteract.SetActive(true);
         }

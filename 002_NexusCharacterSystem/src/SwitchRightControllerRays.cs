@@ -18,6 +18,9 @@ public class InputAction_Events
     // Event to be triggered when the button is released
     [Tooltip("Event triggered when the button is released")]
     public UnityEvent OnRelease = new UnityEvent(); 
+
+    // The handlers attached in Awake, kept so OnDestroy removes the same ones
+    [System.NonSerialized] public System.Action<InputAction.CallbackContext> pressed, released;
 }
 /// <summary>
 /// Raises each entry's OnPress when its action starts and OnRelease when it is canceled.
@@ -48,10 +51,10 @@ public class SwitchRightControllerRays : MonoBehaviour
             var action = actionEvent.action;
 
             // Subscribe to the 'started' event for button presses
-            action.started += context => Pressed(actionEvent);
+            action.started += actionEvent.pressed = context => Pressed(actionEvent);
 
             // Subscribe to the 'canceled' event for button releases
-            action.canceled += context => Released(actionEvent);
+            action.canceled += actionEvent.released = context => Released(actionEvent);
         }
 
 
@@ -65,10 +68,10 @@ public class SwitchRightControllerRays : MonoBehaviour
             var action = actionEvent.action;
 
             // Unsubscribe from the 'started' event for button presses
-            action.started -= context => Pressed(actionEvent);
+            action.started -= actionEvent.pressed;
 
             // Unsubscribe from the 'canceled' event for button releases
-            action.canceled -= context => Released(actionEvent);
+            action.canceled -= actionEvent.released;
         }
     }
     /// <summary>

@@ -39,7 +39,7 @@ namespace StoreManeger
             string jsonData = JsonUtility.ToJson(newUser);
             Debug.Log("Sending new user data ... " + newUser.name);
 
-            UnityWebRequest request = new UnityWebRequest(url, "POST");
+            using UnityWebRequest request = new UnityWebRequest(url, "POST");
             byte[] bodyRaw = new UTF8Encoding().GetBytes(jsonData);
             request.uploadHandler = new UploadHandlerRaw(bodyRaw);
             request.downloadHandler = new DownloadHandlerBuffer();

@@ -90,8 +90,7 @@ namespace StoreManeger
 
             Ch_Item_Dropdown.AddOptions(m_DropOptions);
 
-            // Room for at most 15 added dropdowns; a sixteenth call to Add_items_DropDown_Btn
-            // indexes past the array.
+            // Room for 15 added dropdowns; Add_items_DropDown_Btn grows the array for more.
             NewuiItemPrefab = new Dropdown[15];
         }
         #region Items Manager 
@@ -157,6 +156,7 @@ namespace StoreManeger
         {
             int count = 0;
             count = uiItemAddContainer.transform.childCount;
+            if (count >= NewuiItemPrefab.Length) System.Array.Resize(ref NewuiItemPrefab, count + 1);
             // The slot index is the container's child count taken before instantiating, so the new
             // dropdown lands in the next free slot.
             NewuiItemPrefab[count] = Instantiate<Dropdown>(uiItemPrefab, uiItemAddContainer.transform);
@@ -296,7 +296,7 @@ namespace StoreManeger
                 Destroy(EventSystem.current.currentSelectedGameObject.transform.parent.GetComponent<DraggableElement>().Follower.gameObject.gameObject);
                 Destroy(EventSystem.current.currentSelectedGameObject.transform.parent.gameObject);
                 // Destroy is deferred, so the child count here still includes the removed element.
-                Content_Rect.sizeDelta = new Vector2(Container.transform.childCount * 150, 0);
+                Content_Rect.sizeDelta = new Vector2((Container.transform.childCount - 1) * 150, 0);
             }
 
         }

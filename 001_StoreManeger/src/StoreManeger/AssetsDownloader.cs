@@ -95,10 +95,8 @@ namespace StoreManeger
                                 print("Saved To Local : " + code);
 
                                 // Reloads from disk so the downloaded bundle is processed the same
-                                // way as a cached one.
-                                Load_From_Local(code);
-
-                                status = true;
+                                // way as a cached one; a bundle that could not be saved fails here.
+                                status = Load_From_Local(code);
                             }
 
                             yield return new WaitForEndOfFrame();
@@ -129,9 +127,7 @@ namespace StoreManeger
 
                                 print("Image Saved To Local : " + code);
 
-                                Load_From_Local(code);
-
-                                status = true;
+                                status = Load_From_Local(code);
                             }
 
                             yield return new WaitForEndOfFrame();
@@ -297,13 +293,12 @@ namespace StoreManeger
                                 Shader newUrbanShader = Shader.Find("Universal Render Pipeline/Lit");
                                 for (int k = 0; k < len; k++)
                                 {
-                                    // The key is the code plus the index, such as "A12"+"0" giving
-                                    // "A120", so only the first renderer of each code records high
-                                    // materials.
-                                    if (!assetsHighMats.ContainsKey(code + k))
+                                    // The key is the code, the renderer's index and the material's
+                                    // index, such as "A12_1_0", so each renderer records its own.
+                                    if (!assetsHighMats.ContainsKey(code + "_" + i + "_" + k))
                                     {
                                         loadedMats[k + len].shader = newUrbanShader;
-                                        assetsHighMats.Add(code + k, loadedMats[k + len]);
+                                        assetsHighMats.Add(code + "_" + i + "_" + k, loadedMats[k + len]);
                                     }
                                 }
                             }
@@ -318,10 +313,10 @@ namespace StoreManeger
                         loadedAssets.Add(code, newItem);
                     }
 
-                    // Unload(false) keeps the loaded objects alive while freeing the bundle, so
-                    // loading the same file again later is possible.
-                    assetBundle.Unload(false);
                 }
+                // Unload(false) keeps the loaded objects alive while freeing the bundle, so
+                // loading the same file again later is possible, whatever its first asset.
+                assetBundle.Unload(false);
                 DelayTime = .05f;
                 return true;
             }

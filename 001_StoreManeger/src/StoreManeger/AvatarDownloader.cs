@@ -63,7 +63,7 @@ namespace StoreManeger
             Clear_char_Container();
 
             //getting the list from php file;
-            UnityWebRequest listRequest = UnityWebRequest.Get(StoreDirectory.PhpPath + "Char_Thumbs.php");
+            using UnityWebRequest listRequest = UnityWebRequest.Get(StoreDirectory.PhpPath + "Char_Thumbs.php");
             yield return listRequest.SendWebRequest();
             if (listRequest.result != UnityWebRequest.Result.Success)
             {
@@ -82,7 +82,7 @@ namespace StoreManeger
                 {
                     string charThumbUrl = StoreDirectory.WebAssetsPath + "characters/thumbs/" + fileName;
 
-                    UnityWebRequest imageRequest = UnityWebRequestTexture.GetTexture(charThumbUrl);
+                    using UnityWebRequest imageRequest = UnityWebRequestTexture.GetTexture(charThumbUrl);
                     yield return imageRequest.SendWebRequest();
 
                     if (imageRequest.result == UnityWebRequest.Result.Success)
@@ -154,7 +154,7 @@ namespace StoreManeger
             // The name shown in the preview is the file requested, so changing the preview
             // mid-download changes where the result is saved.
             string aseetsURL = StoreDirectory.webAvatarPath + Char_Name_Preview.text;
-            UnityWebRequest request = UnityWebRequest.Get(aseetsURL);
+            using UnityWebRequest request = UnityWebRequest.Get(aseetsURL);
             request.SendWebRequest();
             while (!request.isDone)
             {
@@ -173,6 +173,11 @@ namespace StoreManeger
                 Debug.LogError("Error downloading AssetBundle: " + request.error);
                 downloadAvatar_Btn.interactable = true;
                 downloadAvatar_Btn.GetComponentInChildren<Text>().text = "Download Avatar";
+
+                // The avatar loaded before, if any, still serves for shopping.
+                is_Avatar_Downloaded = loadedAvatar != null;
+                Login.ins.Btn_Start_Shopping.interactable = is_Avatar_Downloaded && StoreData.ins.selected_store_id > 0;
+                Login.ins.Btn_Start_Shopping.GetComponentInChildren<Text>().text = "Start Shopping";
 
             }
             else
@@ -221,8 +226,8 @@ namespace StoreManeger
 
                 // Yielding the bundle only waits one frame; LoadFromFile has already finished.
                 yield return bundle;
-                // Throws if the bundle failed to load (null) or holds no assets.
-                if (bundle.LoadAsset(bundle.GetAllAssetNames()[0]) is GameObject)
+                // A file that is no bundle (null) or a bundle without assets loads no avatar.
+                if (bundle != null && bundle.GetAllAssetNames().Length > 0 && bundle.LoadAsset(bundle.GetAllAssetNames()[0]) is GameObject)
                 {
                     loadedAvatar = bundle.LoadAsset(bundle.GetAllAssetNames()[0]) as GameObject;
                 }
@@ -248,7 +253,7 @@ namespace StoreManeger
 
                 yield return bundle;
 
-                if (bundle.LoadAsset(bundle.GetAllAssetNames()[0]) is GameObject)
+                if (bundle != null && bundle.GetAllAssetNames().Length > 0 && bundle.LoadAsset(bundle.GetAllAssetNames()[0]) is GameObject)
                 {
                     loadedAvatar = bundle.LoadAsset(bundle.GetAllAssetNames()[0]) as GameObject;
                 }

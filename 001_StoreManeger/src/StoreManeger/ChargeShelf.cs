@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Networking;
 using LitJson;
@@ -241,9 +242,9 @@ namespace StoreManeger
             shelfSections = new ShelfSection[theShelf.itemsids.Length];
             // Width 120 with 4 items gives 30 per section; zero items divides by zero and produces
             // no sections.
-            float LastSectionWidth = float.Parse(theShelf.w) / theShelf.itemsids.Length;
-            float shelfHeight = float.Parse(theShelf.h);
-            float shelfDepth = float.Parse(theShelf.d);
+            float LastSectionWidth = float.Parse(theShelf.w, CultureInfo.InvariantCulture) / theShelf.itemsids.Length;
+            float shelfHeight = float.Parse(theShelf.h, CultureInfo.InvariantCulture);
+            float shelfDepth = float.Parse(theShelf.d, CultureInfo.InvariantCulture);
             for (int i = 0; i < shelfSections.Length; i++)
             {
                 shelfSections[i] = new ShelfSection();
@@ -256,9 +257,9 @@ namespace StoreManeger
 
             
 
-                shelfSections[i].itemWidth = float.Parse(shelfSections[i].iteminfo.w);
-                shelfSections[i].itemHeight = float.Parse(shelfSections[i].iteminfo.h);
-                shelfSections[i].itemDepth = float.Parse(shelfSections[i].iteminfo.d);
+                shelfSections[i].itemWidth = float.Parse(shelfSections[i].iteminfo.w, CultureInfo.InvariantCulture);
+                shelfSections[i].itemHeight = float.Parse(shelfSections[i].iteminfo.h, CultureInfo.InvariantCulture);
+                shelfSections[i].itemDepth = float.Parse(shelfSections[i].iteminfo.d, CultureInfo.InvariantCulture);
 
                 // Counts truncate: width 30 with items 7 wide gives 4 across, leaving 2 unused.
                 shelfSections[i].widthNum = (int)(shelfSections[i].w / shelfSections[i].itemWidth);
@@ -342,9 +343,9 @@ namespace StoreManeger
             }
 
             shelfSections = new ShelfSection[theShelf.itemsids.Length];
-            float LastSectionWidth = float.Parse(theShelf.w) / theShelf.itemsids.Length;
-            float shelfHeight = float.Parse(theShelf.h);
-            float shelfDepth = float.Parse(theShelf.d);
+            float LastSectionWidth = float.Parse(theShelf.w, CultureInfo.InvariantCulture) / theShelf.itemsids.Length;
+            float shelfHeight = float.Parse(theShelf.h, CultureInfo.InvariantCulture);
+            float shelfDepth = float.Parse(theShelf.d, CultureInfo.InvariantCulture);
             for (int i = 0; i < shelfSections.Length; i++)
             {
                 shelfSections[i] = new ShelfSection();
@@ -356,9 +357,9 @@ namespace StoreManeger
                 shelfSections[i].h = shelfHeight;
                 shelfSections[i].d = shelfDepth;
 
-                shelfSections[i].itemWidth = float.Parse(shelfSections[i].iteminfo.w);
-                shelfSections[i].itemHeight = float.Parse(shelfSections[i].iteminfo.h);
-                shelfSections[i].itemDepth = float.Parse(shelfSections[i].iteminfo.d);
+                shelfSections[i].itemWidth = float.Parse(shelfSections[i].iteminfo.w, CultureInfo.InvariantCulture);
+                shelfSections[i].itemHeight = float.Parse(shelfSections[i].iteminfo.h, CultureInfo.InvariantCulture);
+                shelfSections[i].itemDepth = float.Parse(shelfSections[i].iteminfo.d, CultureInfo.InvariantCulture);
 
                 shelfSections[i].widthNum = (int)(shelfSections[i].w / shelfSections[i].itemWidth);
                 shelfSections[i].heightNum = (int)(shelfSections[i].h / shelfSections[i].itemHeight);

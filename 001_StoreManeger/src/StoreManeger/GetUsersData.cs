@@ -30,7 +30,7 @@ namespace StoreManeger
             yield return new WaitForSeconds(0.3f);
 
             string url = StoreDirectory.PhpPath + "GetUsersData.php";
-            UnityWebRequest www = UnityWebRequest.Get(url);
+            using UnityWebRequest www = UnityWebRequest.Get(url);
             www.SendWebRequest();
             yield return StartCoroutine(TrackProgress.ins.RequestProgress(www, TrackProgress.ins.progressBar));
 
@@ -42,7 +42,6 @@ namespace StoreManeger
             {
                 string json = www.downloadHandler.text;
                 Debug.Log("User data received ...");
-                StoreData.ins.Status = "Getting users ready .. Done";
                 try
                 {
                     tableData = JsonUtility.FromJson<RowDataList>(json);
@@ -52,6 +51,7 @@ namespace StoreManeger
                     Debug.LogError($"JSON Parsing Error: {ex.Message}");
                     yield break; // Exit if parsing fails
                 }
+                StoreData.ins.Status = "Getting users ready .. Done";
                 yield return true;
             }
         }
@@ -72,7 +72,7 @@ namespace StoreManeger
         public void GetBasketItemsById(int userId, int targetId)
         {
             // Parse the basket JSON into a Dictionary
-            var basket = JsonMapper.ToObject<Dictionary<string, List<BasketItem>>>(GetBasketString(userId));
+            var basket = JsonMapper.ToObject<Dictionary<string, List<BasketItem>>>(GetBasketString(userId) ?? "{}"); // no such user: an empty basket
 
             // Check if the target ID exists in the dictionary
             if (basket.ContainsKey(targetId.ToString()))

@@ -10,11 +10,11 @@ namespace StoreManeger
 
         /// <summary>
         /// Snap turning is disabled while an item is held, and the item's collider becomes a
-        /// trigger so OnTriggerEnter can detect the cart. The base OnSelectEntered is not called
-        /// here.
+        /// trigger so OnTriggerEnter can detect the cart.
         /// </summary>
         protected override void OnSelectEntered(SelectEnterEventArgs args)
         {
+            base.OnSelectEntered(args);
             XR_References.instance.XR_Origin.GetComponent<SnapTurnProviderBase>().enabled = false;
             GetComponent<BoxCollider>().isTrigger = true;
         }

@@ -97,7 +97,6 @@ namespace StoreManeger
         // Start is called before the first frame update
         void Start()
         {
-            PlayerPrefs.DeleteKey("NeverShow");
             Get_Login_Info();
             Can_Login = false;
 
@@ -145,7 +144,7 @@ namespace StoreManeger
         {
             if (!string.IsNullOrEmpty(Input_New_User.text) &&
                 !string.IsNullOrEmpty(Input_New_Password.text) &&
-                !string.IsNullOrEmpty(Input_Phone.text) &&
+                int.TryParse(Input_Phone.text, out _) &&
                 !string.IsNullOrEmpty(Input_email.text) &&
                 Input_email.text.Contains("@") && !string.IsNullOrEmpty(Input_Address.text) &&
                 !string.IsNullOrEmpty(Input_City.text) && !IsCounrty_Null())
@@ -198,27 +197,9 @@ namespace StoreManeger
                 }
                 else
                 {
-                    // For Admin First time 
-                    if(Input_User.text.ToLower()==PlayerPrefs.GetString("User").ToLower())
-                    {
-                        if(Input_Password.text.Trim()==PlayerPrefs.GetString("Pass").Trim())
-                        {
-                            Can_Login = true;
-                            userID = PlayerPrefs.GetInt("ID");
-                            AdminOwn = PlayerPrefs.GetInt("AdminOwn");
-                            Debug.Log("Stored userID : " + userID + ", and own : " + AdminOwn);
-                        }
-                        else
-                        {
-                            userActivationStatus = "0";
-                            Can_Login = false;
-                        }                        
-                    }
-                    else
-                    {
-                        userActivationStatus = "0";
-                        Can_Login = false;
-                    }
+                    // Only the server's users log in; remembered values on this device give no account or rights.
+                    userActivationStatus = "0";
+                    Can_Login = false;
                 }
                 // Return the result
                 Btn_Login.interactable = false;
@@ -289,8 +270,8 @@ namespace StoreManeger
         }
         public IEnumerator AddUserData(string username, string password, int phone, string email, string address, string city, string country, int own, int active)
         {
-            // Create an instance of AddUser MonoBehaviour
-            addUser = gameObject.AddComponent<AddUser>();
+            // Add the AddUser MonoBehaviour once
+            if (addUser == null) addUser = gameObject.AddComponent<AddUser>();
 
             // Create an instance of NewUserData with the required data
             AddUser.NewUserData newUserData = new AddUser.NewUserData
@@ -327,7 +308,7 @@ namespace StoreManeger
             string jsonData = JsonUtility.ToJson(requestData);
 
             // Create a UnityWebRequest for a POST request
-            UnityWebRequest request = new UnityWebRequest(apiSend, "POST");
+            using UnityWebRequest request = new UnityWebRequest(apiSend, "POST");
 
             // Convert the JSON data to bytes
             byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(jsonData);
@@ -370,7 +351,7 @@ namespace StoreManeger
             Debug.Log("GET Request URL: " + apiGet + "/check"); // Log the URL for debugging
 
             // Create a UnityWebRequest for a GET request
-            UnityWebRequest request = UnityWebRequest.Get(url);
+            using UnityWebRequest request = UnityWebRequest.Get(url);
 
             // Set the Content-Type header to specify JSON data (optional)
             request.SetRequestHeader("Content-Type", "application/json");
@@ -566,7 +547,7 @@ namespace StoreManeger
             if (tgl_Remember.isOn)
             {
                 PlayerPrefs.SetString("User", Input_User.text);
-                PlayerPrefs.SetString("Pass", Input_Password.text);
+                PlayerPrefs.DeleteKey("Pass"); // the password is never kept on the device
                 PlayerPrefs.SetInt("ID", userID);
                 PlayerPrefs.SetInt("AdminOwn", AdminOwn);
             }
@@ -584,7 +565,7 @@ namespace StoreManeger
             if (PlayerPrefs.HasKey("User"))
             {
                 Input_User.text = PlayerPrefs.GetString("User");
-                Input_Password.text = PlayerPrefs.GetString("Pass");
+                Input_Password.text = "";
                 userID = PlayerPrefs.GetInt("ID");
                 AdminOwn = PlayerPrefs.GetInt("AdminOwn");
             }
@@ -622,7 +603,7 @@ namespace StoreManeger
 
             if ((Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)))
             {
-                if (Login_frame.activeSelf)
+                if (Login_frame.activeSelf && Btn_Login.interactable) // not while a login runs
                 {
                     StartCoroutine(User_Login(Input_User.text, Input_Password.text));
                 }

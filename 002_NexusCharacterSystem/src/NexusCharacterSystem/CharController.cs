@@ -110,8 +110,8 @@ namespace NexusCharacterSystem
             LeftHand_hint.transform.position = new Vector3(-0.5f, -0.5f, -0.5f);
             RightHand_target.transform.position = new Vector3(0.25f, -0.15f, 0);
             LeftHand_target.transform.position = new Vector3(-0.25f, -0.15f, 0);
-            // Set before parenting, so these local angles equal world angles, and SetParent
-            // preserves them.
+            // Set before parenting; SetParent(parent, false) keeps these positions and angles as
+            // local ones, so they stand relative to the avatar wherever it is.
             RightHand_target.transform.localEulerAngles = new Vector3(180, 90, 0);
             LeftHand_target.transform.localEulerAngles = new Vector3(180, -90, 0);
             RightFoot_target.transform.position = new Vector3(0.1f, 0f, 0);
@@ -120,25 +120,25 @@ namespace NexusCharacterSystem
 
 
             // AVATAR PARENTING
-            IK_Body.transform.SetParent(Avatar.transform);
-            Head.transform.SetParent(IK_Body.transform);
-            Head_target.transform.SetParent(Head.transform);
+            IK_Body.transform.SetParent(Avatar.transform, false);
+            Head.transform.SetParent(IK_Body.transform, false);
+            Head_target.transform.SetParent(Head.transform, false);
 
-            RightHand.transform.SetParent(IK_Body.transform);
-            LeftHand.transform.SetParent(IK_Body.transform);
-            RightFoot.transform.SetParent(IK_Body.transform);
-            LeftFoot.transform.SetParent(IK_Body.transform);
-            Head.transform.SetParent(IK_Body.transform);
+            RightHand.transform.SetParent(IK_Body.transform, false);
+            LeftHand.transform.SetParent(IK_Body.transform, false);
+            RightFoot.transform.SetParent(IK_Body.transform, false);
+            LeftFoot.transform.SetParent(IK_Body.transform, false);
+            Head.transform.SetParent(IK_Body.transform, false);
 
-            RightHand_target.transform.SetParent(RightHand.transform);
-            RightHand_hint.transform.SetParent(RightHand.transform);
-            LeftHand_target.transform.SetParent(LeftHand.transform);
-            LeftHand_hint.transform.SetParent(LeftHand.transform);
+            RightHand_target.transform.SetParent(RightHand.transform, false);
+            RightHand_hint.transform.SetParent(RightHand.transform, false);
+            LeftHand_target.transform.SetParent(LeftHand.transform, false);
+            LeftHand_hint.transform.SetParent(LeftHand.transform, false);
 
-            RightFoot_target.transform.SetParent(RightFoot.transform);
-            RightFoot_hint.transform.SetParent(RightFoot.transform);
-            LeftFoot_target.transform.SetParent(LeftFoot.transform);
-            LeftFoot_hint.transform.SetParent(LeftFoot.transform);
+            RightFoot_target.transform.SetParent(RightFoot.transform, false);
+            RightFoot_hint.transform.SetParent(RightFoot.transform, false);
+            LeftFoot_target.transform.SetParent(LeftFoot.transform, false);
+            LeftFoot_hint.transform.SetParent(LeftFoot.transform, false);
 
             Assign_IK_Components();
         }
@@ -186,8 +186,8 @@ namespace NexusCharacterSystem
                 rig.leftHand.trackingRotationOffset = new Vector3(-170, -100, -115);
 
                 // This moves the parent of the camera transform, not the camera itself, so the
-                // tracked head pose stays relative to it.
-                Camera_controller.transform.parent.transform.position = new Vector3(0, 0.6f, 0);
+                // tracked head pose stays relative to it; the height is taken above the rig.
+                Camera_controller.transform.parent.transform.localPosition = new Vector3(0, 0.6f, 0);
             }
             else
             {

@@ -101,6 +101,15 @@ namespace NexusCharacterSystem
             }
         }
 
+        void Update()
+        {
+            // Look runs only while the right mouse button is held.
+            if (Controllers_SetActive && p_Index == 2 && Input.GetMouseButton(1))
+            {
+                HandleLook();
+            }
+        }
+
         /// <summary>
         /// Inside FixedUpdate Time.deltaTime is the fixed step, so moveSpeed 2 with a 0.02 step
         /// moves 0.04 units per step at full input.
@@ -123,13 +132,9 @@ namespace NexusCharacterSystem
             }
 
 
+            // Mouse look runs in Update, since the mouse gives its movement per frame.
             if (p_Index == 2)
             {
-                // Look runs only while the right mouse button is held.
-                if (Input.GetMouseButton(1))
-                {
-                    HandleLook();
-                }
                 HandleMovement();
             }
 
@@ -342,6 +347,16 @@ namespace NexusCharacterSystem
         {
             print("Teleport Ends");
             characterController.enabled = true;
+        }
+
+        private void OnDestroy()
+        {
+            var teleportationProvider = xrOrigin != null ? xrOrigin.GetComponent<TeleportationProvider>() : null;
+            if (teleportationProvider != null)
+            {
+                teleportationProvider.beginLocomotion -= OnTeleportBegin;
+                teleportationProvider.endLocomotion -= OnTeleportEnd;
+            }
         }
     }
 }

@@ -117,8 +117,8 @@ namespace NexusCharacterSystem
             }
             // The first child of this object must have a Camera, or this line throws.
             transform.GetChild(0).GetComponent<Camera>().gameObject.SetActive(false);
-            // World position is kept, so the avatar stays at (0, -0.98, 0) under the rig.
-            Avatar.transform.SetParent(InputDevice.transform, true);
+            // The position becomes local, so the avatar stands at (0, -0.98, 0) under the rig.
+            Avatar.transform.SetParent(InputDevice.transform, false);
 
             // Rename child objects recursively
             RenameChildObjects(Avatar.transform);
