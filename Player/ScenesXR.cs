@@ -1,4 +1,4 @@
-// The XR parts of the scenes (J11): the XR rig's origin, locomotion, controllers, rays and hands; the Supermarket's
+// The XR parts of the scenes: the XR rig's origin, locomotion, controllers, rays and hands; the Supermarket's
 // interaction manager, teleport floor, cart trigger and the button bindings Player_references copies; the login
 // menu's XR tools.
 using NexusCharacterSystem;

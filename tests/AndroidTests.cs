@@ -24,7 +24,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J12_AndroidAsksForStorageThenJoysticksWalkAndLookAndSearchFieldsOpenTheKeyboard() => OnAndroid(() =>
+        public void AndroidAsksForStorageThenJoysticksWalkAndLookAndSearchFieldsOpenTheKeyboard() => OnAndroid(() =>
         {
             using var h = new Harness();
             h.Run("wait 0.1");

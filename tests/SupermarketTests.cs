@@ -44,7 +44,7 @@ namespace Tests
         static Transform Rig => SystemDetection.Instance.InputDevice.transform;
 
         [Fact]
-        public void J5_EnteringAStoreBuildsItsBoardsAndShelvesFromTheLayout()
+        public void EnteringAStoreBuildsItsBoardsAndShelvesFromTheLayout()
         {
             using Harness h = Enter();
             Assert.Equal("Store_1", Login.ins.Selected_Store);
@@ -64,7 +64,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J6_TheDesktopRigWalksLooksAndOpensTheDoors()
+        public void TheDesktopRigWalksLooksAndOpensTheDoors()
         {
             using Harness h = Enter();
             Assert.Equal(SystemDetection.PlatformType.PC_Device, SystemDetection.Instance.platformType);
@@ -125,7 +125,7 @@ namespace Tests
         static readonly string[] AddPoster = { "mouse 0 960 80", "wait 0.1", "click Btn_Add_To_Cart", "wait 0.1" };
 
         [Fact]
-        public void J7_ShoppingFillsTheCartAndCheckingOutSendsTheOrder()
+        public void ShoppingFillsTheCartAndCheckingOutSendsTheOrder()
         {
             using Harness h = Enter();
             h.Run("mouse 0 960 350", "wait 0.1");
@@ -150,7 +150,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J8_SettingsApplyAndPersistAndLogoutSavesTheBasketAndReturnsToLogin()
+        public void SettingsApplyAndPersistAndLogoutSavesTheBasketAndReturnsToLogin()
         {
             using var h = new Harness();
             File.WriteAllText(Path.Combine(h.ServerData, "db/users.json"), File.ReadAllText(Path.Combine(h.ServerData, "db/users.json"))
@@ -191,7 +191,7 @@ namespace Tests
         static string Ids(string layout, int board, int shelf) => JsonNode.Parse(layout)["boards"][board]["shelves"][shelf]["itemsids"].ToJsonString();
 
         [Fact]
-        public void J9_TheAdminEditsAShelfAndTheStoreIsSavedAndUploaded()
+        public void TheAdminEditsAShelfAndTheStoreIsSavedAndUploaded()
         {
             using Harness h = Enter("admin2", "admin123");
             Assert.True(Switch_Mode.isAdmin && Admin_Control.ins.enabled && AdminItemUI.ins.enabled);

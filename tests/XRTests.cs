@@ -1,4 +1,4 @@
-// J11: the store in XR (UNITY_XR=1) through the Player's scenes, and the rules it rests on.
+// The store in XR (UNITY_XR=1) through the Player's scenes, and the rules it rests on.
 using System;
 using System.IO;
 using System.Linq;
@@ -44,7 +44,7 @@ namespace Tests
         static GameObject Held => Harness.Find("A100");
 
         [Fact]
-        public void J11_TheStoreInXRFromTheStart()
+        public void TheStoreInXRFromTheStart()
         {
             using var xr = new XR();
             using (var h = new Harness())

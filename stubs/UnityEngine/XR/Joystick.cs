@@ -1,4 +1,4 @@
-// Stand-in for the asset-store on-screen Joystick base class (the first commit's FixedJoystick derives from it); AxisOptions is the first commit's own file, compiled into this project.
+// Stand-in for the asset-store on-screen Joystick base class (the game's FixedJoystick derives from it); AxisOptions is the game's own file, compiled into this project.
 using UnityEngine;
 using UnityEngine.EventSystems;
 
