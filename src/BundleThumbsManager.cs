@@ -136,7 +136,7 @@ public class BundleThumbsManager : MonoBehaviour
         }
 
         // The whole bundle is read into memory and sent in a single request.
-        byte[] Bytes = File.ReadAllBytes(filePath);
+        byte[] fileBytes = File.ReadAllBytes(filePath);
 
         // The extension is added only when it is missing, so "chair" and "chair.bundle" both
         // upload as "chair.bundle".
@@ -146,7 +146,7 @@ public class BundleThumbsManager : MonoBehaviour
         }
         // Create a form with the file data
         WWWForm form = new WWWForm();
-        form.AddBinaryData("file", Bytes, fileName, "application/octet-stream");
+        form.AddBinaryData("file", fileBytes, fileName, "application/octet-stream");
         // The server receives the target folder as a separate form field, next to the file.
         form.AddField("path", customPath);
         // Create a POST request

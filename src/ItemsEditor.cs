@@ -469,8 +469,8 @@ public class ItemsEditor : MonoBehaviour
 
         StoreData.itemsCodeDictionary[code].info.LoadThumpTexture();
 
-        var sampleTexture = StoreData.itemsCodeDictionary[code].info.GetThump();
-        ImgPreview.sprite = Sprite.Create(sampleTexture, new Rect(0.0f, 0.0f, sampleTexture.width, sampleTexture.height), new Vector2(0.5f, 0.5f));
+        var thumbTexture = StoreData.itemsCodeDictionary[code].info.GetThump();
+        ImgPreview.sprite = Sprite.Create(thumbTexture, new Rect(0.0f, 0.0f, thumbTexture.width, thumbTexture.height), new Vector2(0.5f, 0.5f));
 
 
         string thumpLocalPath = StoreManeger.StoreDirectory.LocalAssetItemsThumpPath + StoreData.itemsCodeDictionary[code].info.code + ".png";
@@ -480,8 +480,8 @@ public class ItemsEditor : MonoBehaviour
         yield return new WaitUntil(() => File.Exists(thumpLocalPath));
 
         StoreData.itemsCodeDictionary[code].info.LoadThumpTexture();
-        sampleTexture = StoreData.itemsCodeDictionary[code].info.GetThump();
-        ImgPreview.sprite = Sprite.Create(sampleTexture, new Rect(0.0f, 0.0f, sampleTexture.width, sampleTexture.height), new Vector2(0.5f, 0.5f));
+        thumbTexture = StoreData.itemsCodeDictionary[code].info.GetThump();
+        ImgPreview.sprite = Sprite.Create(thumbTexture, new Rect(0.0f, 0.0f, thumbTexture.width, thumbTexture.height), new Vector2(0.5f, 0.5f));
         print("Thumb refreshed");
 
 
@@ -500,10 +500,10 @@ public class ItemsEditor : MonoBehaviour
                     yield return AssetsDownloader.ins.DownloadAsset(code);
                 }
 
-                Sprite sprite0 = AssetsDownloader.ins.LoadSprite(imagePath);
+                Sprite imageSprite = AssetsDownloader.ins.LoadSprite(imagePath);
 
                 // Optionally, check if the sprite is null and handle accordingly
-                BundlePreview.sprite = (sprite0 != null) ? sprite0 : ImageIcon.sprite;
+                BundlePreview.sprite = (imageSprite != null) ? imageSprite : ImageIcon.sprite;
 
                 break;
             default:

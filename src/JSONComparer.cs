@@ -24,57 +24,57 @@ public class JSONComparer : MonoBehaviour
     /// </summary>
     public string UpdateSubJson(string MainJSON, string SubJSON) 
     {
-        JsonData json1Data = JsonMapper.ToObject(MainJSON);
-        JsonData json2Data = JsonMapper.ToObject(SubJSON);
+        JsonData mainData = JsonMapper.ToObject(MainJSON);
+        JsonData subData = JsonMapper.ToObject(SubJSON);
 
         // Must run before ReflectChanges, because new items take ids counting up from this value.
-        lastId = GetLastId(json2Data);
-        string updatedJson2 = JsonMapper.ToJson(ReflectChanges(json1Data, json2Data));
+        lastId = GetLastId(subData);
+        string updatedSubJson = JsonMapper.ToJson(ReflectChanges(mainData, subData));
         
         Debug.Log("Current JSON Updated with new DATA!");
 
-        return updatedJson2;
+        return updatedSubJson;
     }
 
-    private JsonData ReflectChanges(JsonData json1Data, JsonData json2Data)
+    private JsonData ReflectChanges(JsonData mainData, JsonData subData)
     {
-        JsonData updatedJson2 = new JsonData();
+        JsonData updatedSubData = new JsonData();
         // Typed as an array up front, so the result is an array even when the main list is empty.
-        updatedJson2.SetJsonType(JsonType.Array);
+        updatedSubData.SetJsonType(JsonType.Array);
 
-        for (int i = 0; i < json1Data.Count; i++)
+        for (int i = 0; i < mainData.Count; i++)
         {
-            string code = json1Data[i]["code"].ToString();
+            string code = mainData[i]["code"].ToString();
             // This is a linear search. If the sub list repeats a code, only the first match is
             // used.
-            JsonData item2 = FindItemByCode(json2Data, code);
+            JsonData subItem = FindItemByCode(subData, code);
 
-            if (item2 == null)
+            if (subItem == null)
             {
-                // Add new item from JSON 1 to JSON 2
-                JsonData newItem = CreateNewItemFromJSON1(json1Data[i]);
-                updatedJson2.Add(newItem);
+                // Add new item from the main list to the sub list
+                JsonData newItem = CreateNewItemFromMain(mainData[i]);
+                updatedSubData.Add(newItem);
             }
             else
             {
-                // Update existing item in JSON 2 with some data from JSON 1
-                JsonData updatedItem = UpdateItemFromJSON1(item2, json1Data[i]);
-                updatedJson2.Add(updatedItem);
+                // Update existing item in the sub list with some data from the main list
+                JsonData updatedItem = UpdateItemFromMain(subItem, mainData[i]);
+                updatedSubData.Add(updatedItem);
             }
         }
 
-        // Report items of JSON 2 that do not exist in JSON 1
-        for (int i = 0; i < json2Data.Count; i++)
+        // Report items of the sub list that do not exist in the main list
+        for (int i = 0; i < subData.Count; i++)
         {
-            string code = json2Data[i]["code"].ToString();
+            string code = subData[i]["code"].ToString();
             // Such items are only logged and are left out of the result.
-            if (!ExistsInJSON1(json1Data, code))
+            if (!ExistsInMain(mainData, code))
             {
                 Debug.Log("Some items removed due to main JSON file");
             }
         }
 
-        return updatedJson2;
+        return updatedSubData;
     }
 
     private JsonData FindItemByCode(JsonData jsonArray, string code)
@@ -89,11 +89,11 @@ public class JSONComparer : MonoBehaviour
         return null;
     }
 
-    private bool ExistsInJSON1(JsonData json1Data, string code)
+    private bool ExistsInMain(JsonData mainData, string code)
     {
-        for (int i = 0; i < json1Data.Count; i++)
+        for (int i = 0; i < mainData.Count; i++)
         {
-            if (json1Data[i]["code"].ToString() == code)
+            if (mainData[i]["code"].ToString() == code)
             {
                 return true;
             }
@@ -101,15 +101,15 @@ public class JSONComparer : MonoBehaviour
         return false;
     }
 
-    private JsonData CreateNewItemFromJSON1(JsonData item1)
+    private JsonData CreateNewItemFromMain(JsonData mainItem)
     {
         JsonData newItem = new JsonData();
         // Post-increment: if the highest existing id is 7, the first new item gets 8 and the next
         // gets 9.
         newItem["id"] = lastId++; // Default or additional fields if necessary
-        newItem["code"] = item1["code"] ?? "";
-        newItem["desc"] = ((IDictionary)item1).Contains("desc") ? item1["desc"] ?? "" : "";
-        newItem["note"] = ((IDictionary)item1).Contains("note") ? item1["note"] ?? "" : "";
+        newItem["code"] = mainItem["code"] ?? "";
+        newItem["desc"] = ((IDictionary)mainItem).Contains("desc") ? mainItem["desc"] ?? "" : "";
+        newItem["note"] = ((IDictionary)mainItem).Contains("note") ? mainItem["note"] ?? "" : "";
         newItem["p_d"] = "";
         newItem["e_d"] = "";
         newItem["price"] = "0.0";
@@ -121,12 +121,12 @@ public class JSONComparer : MonoBehaviour
         return newItem;
     }
 
-    private JsonData UpdateItemFromJSON1(JsonData item2, JsonData item1)
+    private JsonData UpdateItemFromMain(JsonData subItem, JsonData mainItem)
     {
-        // Update specific fields from JSON 1 to JSON 2
-        item2["desc"] = ((IDictionary)item1).Contains("desc") ? item1["desc"] : item2["desc"];
-        item2["note"] = ((IDictionary)item1).Contains("note") ? item1["note"] : item2["note"];
-        return item2;
+        // Update specific fields from the main list to the sub list
+        subItem["desc"] = ((IDictionary)mainItem).Contains("desc") ? mainItem["desc"] : subItem["desc"];
+        subItem["note"] = ((IDictionary)mainItem).Contains("note") ? mainItem["note"] : subItem["note"];
+        return subItem;
     }
 
 

@@ -47,11 +47,11 @@ public class SendOrder : MonoBehaviour
         int count = Basket_Items.ins._Container.transform.childCount;
         for (int i = 0; i < count; i++)
         {
-            Transform i_child = Basket_Items.ins._Container.transform.GetChild(i);
-            string itemNameText = i_child.GetChild(3).GetComponent<Text>().text;
+            Transform row = Basket_Items.ins._Container.transform.GetChild(i);
+            string itemNameText = row.GetChild(3).GetComponent<Text>().text;
             // "$" is stripped first, so "$3.35" parses as 3.35.
-            string quantityText = i_child.GetChild(1).GetComponent<Text>().text.Replace("$","");
-            string priceText = i_child.GetChild(0).GetComponent<Text>().text.Replace("$","");
+            string quantityText = row.GetChild(1).GetComponent<Text>().text.Replace("$","");
+            string priceText = row.GetChild(0).GetComponent<Text>().text.Replace("$","");
 
             BasketItemData itemData = new()
             {
@@ -109,9 +109,9 @@ public class SendOrder : MonoBehaviour
             StartCoroutine(Order_Send_Email(request.downloadHandler.text));
 
             ////// Clear UI
-            foreach (Transform i in Basket_Items.ins._Container.transform)
+            foreach (Transform row in Basket_Items.ins._Container.transform)
             {
-                Destroy(i.gameObject);
+                Destroy(row.gameObject);
             }
             Basket_Items.ins.Check_Out_btn.interactable = false;
             User_Settings.ins.Btn_Settings.interactable = true;

@@ -279,25 +279,25 @@ namespace StoreManeger
                         {
                             if (loadedMats[j].name.Contains("low"))//low
                             {
-                                Shader lowMats = Shader.Find("Universal Render Pipeline/Simple Lit");
+                                Shader simpleLitShader = Shader.Find("Universal Render Pipeline/Simple Lit");
 
                                 for (int k = 0; k < len; k++)
                                 {
-                                    loadedMats[k].shader = lowMats;
+                                    loadedMats[k].shader = simpleLitShader;
                                     newMats[k] = loadedMats[k];
                                 }
 
                             }
                             else//high
                             {
-                                Shader newUrbanShader = Shader.Find("Universal Render Pipeline/Lit");
+                                Shader litShader = Shader.Find("Universal Render Pipeline/Lit");
                                 for (int k = 0; k < len; k++)
                                 {
                                     // The key is the code, the renderer's index and the material's
                                     // index, such as "A12_1_0", so each renderer records its own.
                                     if (!assetsHighMats.ContainsKey(code + "_" + i + "_" + k))
                                     {
-                                        loadedMats[k + len].shader = newUrbanShader;
+                                        loadedMats[k + len].shader = litShader;
                                         assetsHighMats.Add(code + "_" + i + "_" + k, loadedMats[k + len]);
                                     }
                                 }

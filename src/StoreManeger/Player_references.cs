@@ -213,12 +213,12 @@ namespace StoreManeger
             var newComponent = targetGameObject.AddComponent<OnButtonPress>();
 
             newComponent.actionEvents = new System.Collections.Generic.List<InputActionWithEvents>();
-            foreach (InputActionWithEvents path in originalComponent.actionEvents)
+            foreach (InputActionWithEvents entry in originalComponent.actionEvents)
             {
                 InputActionWithEvents copy = new InputActionWithEvents();
-                copy.action = path.action;
-                copy.OnPress = path.OnPress;
-                copy.OnRelease = path.OnRelease;
+                copy.action = entry.action;
+                copy.OnPress = entry.OnPress;
+                copy.OnRelease = entry.OnRelease;
                 newComponent.actionEvents.Add(copy);
             }
         }
