@@ -40,10 +40,10 @@ public class Basket_Updates : MonoBehaviour
             int store_id = StoreData.ins.selected_store_id;
             // Each row needs its item code text at child 8 and its quantity at child 1. int.Parse
             // throws on text that isn't a whole number, such as empty text.
-            BasketItem temp = new BasketItem
+            BasketItem item = new BasketItem
             {
-                itemCode = Basket_Items.ins._Container.transform.GetChild(ii).transform.GetChild(8).GetComponent<Text>().text,
-                ItemQty = int.Parse(Basket_Items.ins._Container.transform.GetChild(ii).transform.GetChild(1).GetComponent<Text>().text)
+                itemCode = Basket_Items.ins._Container.transform.GetChild(ii).GetChild(8).GetComponent<Text>().text,
+                ItemQty = int.Parse(Basket_Items.ins._Container.transform.GetChild(ii).GetChild(1).GetComponent<Text>().text)
             };
 
             if (!basketItem.ContainsKey(store_id.ToString()))
@@ -51,7 +51,7 @@ public class Basket_Updates : MonoBehaviour
                 basketItem[store_id.ToString()] = new List<BasketItem>();
             }
 
-            basketItem[store_id.ToString()].Add(temp);
+            basketItem[store_id.ToString()].Add(item);
         }
 
         return basketItem;
@@ -97,15 +97,15 @@ public class Basket_Updates : MonoBehaviour
         {
             for (int ii = 0; ii < childCount; ii++)
             {
-                string itemCode = Basket_Items.ins._Container.transform.GetChild(ii).transform.GetChild(8).GetComponent<Text>().text;
-                int qty = int.Parse(Basket_Items.ins._Container.transform.GetChild(ii).transform.GetChild(1).GetComponent<Text>().text);
+                string itemCode = Basket_Items.ins._Container.transform.GetChild(ii).GetChild(8).GetComponent<Text>().text;
+                int qty = int.Parse(Basket_Items.ins._Container.transform.GetChild(ii).GetChild(1).GetComponent<Text>().text);
 
-                BasketItem temp = new BasketItem
+                BasketItem item = new BasketItem
                 {
                     itemCode = itemCode,
                     ItemQty = qty
                 };
-                updatedItems.Add(temp);
+                updatedItems.Add(item);
                 Debug.Log(string.Format("Added item to updatedItems: {0}, Qty: {1}", itemCode, qty));
             }
 
@@ -185,14 +185,14 @@ public class Basket_Updates : MonoBehaviour
             List<BasketItem> updatedItems = new List<BasketItem>();
             for (int ii = 0; ii < childCount; ii++)
             {
-                string itemCode = Basket_Items.ins._Container.transform.GetChild(ii).transform.GetChild(8).GetComponent<Text>().text;
-                int qty = int.Parse(Basket_Items.ins._Container.transform.GetChild(ii).transform.GetChild(1).GetComponent<Text>().text);
-                BasketItem temp = new BasketItem
+                string itemCode = Basket_Items.ins._Container.transform.GetChild(ii).GetChild(8).GetComponent<Text>().text;
+                int qty = int.Parse(Basket_Items.ins._Container.transform.GetChild(ii).GetChild(1).GetComponent<Text>().text);
+                BasketItem item = new BasketItem
                 {
                     itemCode = itemCode,
                     ItemQty = qty
                 };
-                updatedItems.Add(temp);
+                updatedItems.Add(item);
             }
 
             // Update mainBasket for the store ID

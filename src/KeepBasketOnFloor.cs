@@ -46,7 +46,7 @@ public class KeepBasketOnFloor : MonoBehaviour
             }
             // Converted to parent space, so the basket must have a parent.
             Vector3 localPos = basket.parent.InverseTransformPoint(floorTarget);
-            basket.localPosition = new Vector3(localPos.x, localPos.y, localPos.z);
+            basket.localPosition = localPos;
             // Make the basket look at the camera
             basket.LookAt(mainCamera.transform);
 

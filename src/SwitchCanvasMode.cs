@@ -42,7 +42,7 @@ public class SwitchCanvasMode : MonoBehaviour
             uiCanvas.worldCamera = mainCamera;
             // XR pointers need TrackedDeviceGraphicRaycaster to hit canvas UI. It is added only if
             // missing.
-            if (!(bool)uiCanvas.transform.GetComponent<TrackedDeviceGraphicRaycaster>())
+            if (!uiCanvas.transform.GetComponent<TrackedDeviceGraphicRaycaster>())
             {
                 uiCanvas.transform.AddComponent<TrackedDeviceGraphicRaycaster>();
             }

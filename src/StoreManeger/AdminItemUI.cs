@@ -30,8 +30,8 @@ namespace StoreManeger
         #endregion
 
         #region DropDownList
-        private List<string> m_DropOptions = new List<string>();
-        private List<string> m_DropOptions2 = new List<string>();
+        private List<string> m_ItemOptions = new List<string>();
+        private List<string> m_TypeOptions = new List<string>();
         #endregion
         #region UI Localized Items
         public GameObject[] newElement;
@@ -75,20 +75,20 @@ namespace StoreManeger
             Type_Dropdown.ClearOptions();
             Ch_Type_Dropdown.ClearOptions();
 
-            m_DropOptions2 = new List<string> { "Pasta, rice, and cereals", "Bread and baked goods", "Household and cleaning", "Meat and fish", "Cans and jars", "Sauces and condiments", "Herbs and spices", "Frozen foods", "Personal care", "Baby products", "Snacks", "Drinks" };
+            m_TypeOptions = new List<string> { "Pasta, rice, and cereals", "Bread and baked goods", "Household and cleaning", "Meat and fish", "Cans and jars", "Sauces and condiments", "Herbs and spices", "Frozen foods", "Personal care", "Baby products", "Snacks", "Drinks" };
 
-            Type_Dropdown.AddOptions(m_DropOptions2);
-            Ch_Type_Dropdown.AddOptions(m_DropOptions2);
+            Type_Dropdown.AddOptions(m_TypeOptions);
+            Ch_Type_Dropdown.AddOptions(m_TypeOptions);
 
             // Ids in itemsIdDictionary are read as the strings "1" to Count; a gap in that range
             // throws KeyNotFoundException.
             for (int i = 1; i < StoreData.itemsIdDictionary.Count + 1; i++)
             {
-                m_DropOptions.Add((StoreData.itemsIdDictionary[i.ToString()].info.nam).ToString());
+                m_ItemOptions.Add(StoreData.itemsIdDictionary[i.ToString()].info.nam);
             }
             Ch_Item_Dropdown.ClearOptions();
 
-            Ch_Item_Dropdown.AddOptions(m_DropOptions);
+            Ch_Item_Dropdown.AddOptions(m_ItemOptions);
 
             // Room for 15 added dropdowns; Add_items_DropDown_Btn grows the array for more.
             NewuiItemPrefab = new Dropdown[15];
@@ -154,14 +154,13 @@ namespace StoreManeger
 
         public void Add_items_DropDown_Btn()
         {
-            int count = 0;
-            count = uiItemAddContainer.transform.childCount;
+            int count = uiItemAddContainer.transform.childCount;
             if (count >= NewuiItemPrefab.Length) System.Array.Resize(ref NewuiItemPrefab, count + 1);
             // The slot index is the container's child count taken before instantiating, so the new
             // dropdown lands in the next free slot.
             NewuiItemPrefab[count] = Instantiate<Dropdown>(uiItemPrefab, uiItemAddContainer.transform);
             NewuiItemPrefab[count].ClearOptions();
-            NewuiItemPrefab[count].AddOptions(m_DropOptions);
+            NewuiItemPrefab[count].AddOptions(m_ItemOptions);
             NewuiItemPrefab[count].enabled = true;
             NewuiItemPrefab[count].image.color = Color.white;
             // count is a local copy per call, so each listener keeps the slot of its own dropdown.
@@ -170,7 +169,7 @@ namespace StoreManeger
             // The dropdown's name holds the item code of its current choice;
             // Update_admin_panel_items reads these names to create the shelf elements.
             string selectedItem = NewuiItemPrefab[count].options[NewuiItemPrefab[count].value].text;
-            NewuiItemPrefab[count].name = ((StoreData.itemsNameDictionary[selectedItem].info.code).ToString());
+            NewuiItemPrefab[count].name = StoreData.itemsNameDictionary[selectedItem].info.code;
 
             // Height grows by 75 units per child of dropdown_Rect.
             dropdown_Rect.sizeDelta = new Vector2(0, (dropdown_Rect.transform.childCount) * 75);
@@ -179,8 +178,7 @@ namespace StoreManeger
         void Naming(int count)
         {
             string selectedItem = NewuiItemPrefab[count].options[NewuiItemPrefab[count].value].text;
-            string newName;
-            newName = ((StoreData.itemsNameDictionary[selectedItem].info.code).ToString());
+            string newName = StoreData.itemsNameDictionary[selectedItem].info.code;
             NewuiItemPrefab[count].name = newName;
             StoreData.itemsCodeDictionary[NewuiItemPrefab[count].name].info.LoadThumpTexture();
             Preview_Img2.texture = StoreData.itemsCodeDictionary[NewuiItemPrefab[count].name].info.GetThump();
@@ -203,8 +201,8 @@ namespace StoreManeger
             for (int i = 0; i < uiItemAddContainer.transform.childCount; i++)
             {
                 print(uiItemAddContainer.transform.GetChild(i).name);
-                string selectedBanana = uiItemAddContainer.transform.GetChild(i).name;
-                Create_Items_In_Admin_Panel(selectedBanana);
+                string selectedCode = uiItemAddContainer.transform.GetChild(i).name;
+                Create_Items_In_Admin_Panel(selectedCode);
             }
             Add_Items_Panel.SetActive(false);
         }
@@ -253,7 +251,7 @@ namespace StoreManeger
         public void Preview_Item()
         {
             string selectedItem = Ch_Item_Dropdown.options[Ch_Item_Dropdown.value].text;
-            string newCode = ((StoreData.itemsNameDictionary[selectedItem].info.code).ToString());
+            string newCode = StoreData.itemsNameDictionary[selectedItem].info.code;
             StoreData.itemsCodeDictionary[newCode].info.LoadThumpTexture();
             Preview_Img.texture = StoreData.itemsCodeDictionary[newCode].info.GetThump();
             StartCoroutine(Refresh_Thumb(newCode));
@@ -271,7 +269,7 @@ namespace StoreManeger
         {
 
             string selectedItem = Ch_Item_Dropdown.options[Ch_Item_Dropdown.value].text;
-            string newCode = ((StoreData.itemsNameDictionary[selectedItem].info.code).ToString());
+            string newCode = StoreData.itemsNameDictionary[selectedItem].info.code;
             // Renaming the element changes the code that Update_Data_Locally later saves for this
             // slot.
             Container.transform.GetChild(tmpChildIndex).name = newCode;
@@ -293,7 +291,7 @@ namespace StoreManeger
             // follower is destroyed along with it.
             if (EventSystem.current.currentSelectedGameObject.name == "Btn_Delete")
             {
-                Destroy(EventSystem.current.currentSelectedGameObject.transform.parent.GetComponent<DraggableElement>().Follower.gameObject.gameObject);
+                Destroy(EventSystem.current.currentSelectedGameObject.transform.parent.GetComponent<DraggableElement>().Follower);
                 Destroy(EventSystem.current.currentSelectedGameObject.transform.parent.gameObject);
                 // Destroy is deferred, so the child count here still includes the removed element.
                 Content_Rect.sizeDelta = new Vector2((Container.transform.childCount - 1) * 150, 0);
@@ -308,10 +306,10 @@ namespace StoreManeger
         {
             // The shelf stores item ids, not codes, in the sibling order of Container's children,
             // so dragging elements changes the saved order.
-            string[] tmpCode = new string[Container.transform.childCount];
+            string[] itemIds = new string[Container.transform.childCount];
             for (int i = 0; i < Container.transform.childCount; i++)
             {
-                tmpCode[i] = StoreData.itemsCodeDictionary[Container.transform.GetChild(i).name].id.ToString();
+                itemIds[i] = StoreData.itemsCodeDictionary[Container.transform.GetChild(i).name].id.ToString();
             }
             // Admin_Control ids are 1-based while the boards and shelves arrays are 0-based, hence
             // the minus one on both.
@@ -326,7 +324,7 @@ namespace StoreManeger
                 shelf_Id -= board_Id * 12;
             }
             print("new shelf id :" + shelf_Id.ToString());
-            StoreData.ins.theStore.boards[board_Id].shelves[shelf_Id].itemsids = tmpCode;
+            StoreData.ins.theStore.boards[board_Id].shelves[shelf_Id].itemsids = itemIds;
             // Local data is written before the server update, and the shelf's ChargeShelf is
             // re-enabled between the two steps.
             StoreDataUploader.ins.WriteToLocal();

@@ -109,7 +109,7 @@ namespace StoreManeger
                                     // codes used as keys.
                                     for (int i = 0; i < count; i++)
                                     {
-                                        code = raycastHit.collider.GetComponent<ChargeShelf>().theShelf.Items()[i].info.code.ToString();
+                                        code = raycastHit.collider.GetComponent<ChargeShelf>().theShelf.Items()[i].info.code;
                                         // A code missing from itemsCodeDictionary throws here and
                                         // stops the rest of this click.
                                         var type = StoreData.itemsCodeDictionary[code].info.type;
@@ -240,7 +240,7 @@ namespace StoreManeger
 
                             for (int i = 0; i < count; i++)
                             {
-                                code = raycastHit.collider.GetComponent<ChargeShelf>().theShelf.Items()[i].info.code.ToString();
+                                code = raycastHit.collider.GetComponent<ChargeShelf>().theShelf.Items()[i].info.code;
                                 // As the desktop path: a 2D image item has no model, its name stands in.
                                 ItemInfo info = raycastHit.collider.transform.GetComponent<ChargeShelf>().theShelf.Items()[i].info;
                                 model = info.type == "11" ? info.nam : info.GetModel().name;

@@ -62,7 +62,7 @@ namespace StoreManeger
                     {
                         // Expects the downloader to have stored the model under this code; a
                         // missing key throws.
-                        iteminfo.SetModel(AssetsDownloader.ins.loadedAssets[iteminfo.code.ToString()]);
+                        iteminfo.SetModel(AssetsDownloader.ins.loadedAssets[iteminfo.code]);
 
                     }
                     // Layer "0" keeps a single row in depth and stacks vertically; anything else
@@ -242,7 +242,7 @@ namespace StoreManeger
             shelfSections = new ShelfSection[theShelf.itemsids.Length];
             // Width 120 with 4 items gives 30 per section; zero items divides by zero and produces
             // no sections.
-            float LastSectionWidth = float.Parse(theShelf.w, CultureInfo.InvariantCulture) / theShelf.itemsids.Length;
+            float sectionWidth = float.Parse(theShelf.w, CultureInfo.InvariantCulture) / theShelf.itemsids.Length;
             float shelfHeight = float.Parse(theShelf.h, CultureInfo.InvariantCulture);
             float shelfDepth = float.Parse(theShelf.d, CultureInfo.InvariantCulture);
             for (int i = 0; i < shelfSections.Length; i++)
@@ -251,7 +251,7 @@ namespace StoreManeger
                 shelfSections[i].iteminfo = theShelf.Items()[i].info;
                 shelfSections[i].layers = theShelf.Items()[i].layers;
 
-                shelfSections[i].w = LastSectionWidth;
+                shelfSections[i].w = sectionWidth;
                 shelfSections[i].h = shelfHeight;
                 shelfSections[i].d = shelfDepth;
 
@@ -278,7 +278,7 @@ namespace StoreManeger
             for (int i = 0; i < shelfSections.Length; i++)
             {
                 bool isDownloaded = false;
-                yield return StartCoroutine(AssetsDownloader.ins.DownloadAsset(shelfSections[i].iteminfo.code.ToString(),
+                yield return StartCoroutine(AssetsDownloader.ins.DownloadAsset(shelfSections[i].iteminfo.code,
                     (output) => { isDownloaded = output; }));
 
                 if (isDownloaded)
@@ -343,7 +343,7 @@ namespace StoreManeger
             }
 
             shelfSections = new ShelfSection[theShelf.itemsids.Length];
-            float LastSectionWidth = float.Parse(theShelf.w, CultureInfo.InvariantCulture) / theShelf.itemsids.Length;
+            float sectionWidth = float.Parse(theShelf.w, CultureInfo.InvariantCulture) / theShelf.itemsids.Length;
             float shelfHeight = float.Parse(theShelf.h, CultureInfo.InvariantCulture);
             float shelfDepth = float.Parse(theShelf.d, CultureInfo.InvariantCulture);
             for (int i = 0; i < shelfSections.Length; i++)
@@ -353,7 +353,7 @@ namespace StoreManeger
 
                 shelfSections[i].layers = theShelf.Items()[i].layers;
 
-                shelfSections[i].w = LastSectionWidth;
+                shelfSections[i].w = sectionWidth;
                 shelfSections[i].h = shelfHeight;
                 shelfSections[i].d = shelfDepth;
 

@@ -7,7 +7,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.XR;
 
 namespace StoreManeger
 {
@@ -205,7 +204,7 @@ namespace StoreManeger
                 Btn_Login.interactable = false;
                 Input_User.interactable = false;
                 Input_Password.interactable = false;
-                yield return (true);
+                yield return true;
             }
             else
             {
@@ -225,7 +224,7 @@ namespace StoreManeger
                         txt_Status.color = Color.blue;
                         txt_Status.text = "Registering new user ...";
                         // Save new user information
-                        yield return (StartCoroutine(AddUserData(Input_New_User.text, Input_New_Password.text, int.Parse(Input_Phone.text), Input_email.text, Input_Address.text, Input_City.text, dropdown_Country.options[dropdown_Country.value].text, 0 ,1)));
+                        yield return StartCoroutine(AddUserData(Input_New_User.text, Input_New_Password.text, int.Parse(Input_Phone.text), Input_email.text, Input_Address.text, Input_City.text, dropdown_Country.options[dropdown_Country.value].text, 0 ,1));
 
                         yield return StartCoroutine(GetUsersData.ins.FetchDataFromServer());
 
@@ -407,7 +406,7 @@ namespace StoreManeger
 
             if (!string.IsNullOrEmpty(Input_User.text) && !string.IsNullOrEmpty(Input_Password.text))
             {
-                yield return (StartCoroutine(Check_User_Exist(Input_User.text.ToLower(), Input_Password.text, true)));
+                yield return StartCoroutine(Check_User_Exist(Input_User.text.ToLower(), Input_Password.text, true));
                 if (Can_Login)
                 {
                     if (AdminOwn > 0) // Admin
@@ -460,7 +459,6 @@ namespace StoreManeger
             AvatarDownloader.ins.enabled = false;
             Save_Login_info();
             MainUsername = Input_User.text;
-            _ = XRSettings.enabled;
 
             if (isAdmin)
             {
