@@ -20,7 +20,7 @@ public class Open_Doors : MonoBehaviour
         {
             // time goes from 0 to 1 over about one second. Left swings 90 to 0 and right swings 90
             // to 180.
-            time += (1 * Time.deltaTime);
+            time += Time.deltaTime;
             Left_Door.transform.localEulerAngles = new Vector3(Left_Door.transform.localEulerAngles.x, Mathf.Lerp(90, 0, time), Left_Door.transform.localEulerAngles.z);
             Right_Door.transform.localEulerAngles = new Vector3(Right_Door.transform.localEulerAngles.x, Mathf.Lerp(90, 180, time), Right_Door.transform.localEulerAngles.z);
             // Stops once fully open (the lerp clamps at 1); time is never reset.
